@@ -1,0 +1,133 @@
+using PlainDesktop.Properties;
+
+namespace PlainDesktop;
+
+internal partial class StockImageEditor
+{
+    /// <summary>
+    /// 必要なデザイナー変数です。
+    /// </summary>
+    private System.ComponentModel.IContainer? components = null;
+
+    private void InitializeComponent()
+    {
+        components = new System.ComponentModel.Container();
+        cmsEdit = new System.Windows.Forms.ContextMenuStrip(components);
+        tsmiAdd = new System.Windows.Forms.ToolStripMenuItem();
+        tsmiDelete = new System.Windows.Forms.ToolStripMenuItem();
+        tsmiOpenDir = new System.Windows.Forms.ToolStripMenuItem();
+        tss01 = new System.Windows.Forms.ToolStripSeparator();
+        tsmiAllDelete = new System.Windows.Forms.ToolStripMenuItem();
+        tsmiReset = new System.Windows.Forms.ToolStripMenuItem();
+        cmsLocation = new System.Windows.Forms.ContextMenuStrip(components);
+        cmsSize = new System.Windows.Forms.ContextMenuStrip(components);
+        flpPanel = new System.Windows.Forms.FlowLayoutPanel();
+        ssMessage = new System.Windows.Forms.StatusStrip();
+        tsslMessage = new System.Windows.Forms.ToolStripStatusLabel();
+        btSave = new System.Windows.Forms.Button();
+        btCancel = new System.Windows.Forms.Button();
+        pnButtons = new System.Windows.Forms.Panel();
+        cmsEdit.SuspendLayout();
+        ssMessage.SuspendLayout();
+        pnButtons.SuspendLayout();
+        SuspendLayout();
+        cmsEdit.ImageScalingSize = new System.Drawing.Size(20, 20);
+        cmsEdit.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { tsmiAdd, tsmiDelete, tsmiOpenDir, tss01, tsmiAllDelete, tsmiReset });
+        cmsEdit.Name = "cmsEdit";
+        cmsEdit.ShowImageMargin = false;
+        cmsEdit.Size = new System.Drawing.Size(200, 120);
+        cmsEdit.Opening += new System.ComponentModel.CancelEventHandler(CmsEditOpening);
+        cmsEdit.ItemClicked += new System.Windows.Forms.ToolStripItemClickedEventHandler(CmsEditItemClicked);
+        tsmiAdd.Name = "tsmiAdd";
+        tsmiAdd.Size = new System.Drawing.Size(199, 22);
+        tsmiAdd.Text = "画像を追加する (&A)";
+        tsmiDelete.Name = "tsmiDelete";
+        tsmiDelete.Size = new System.Drawing.Size(199, 22);
+        tsmiDelete.Text = "列を削除する (&D)";
+        tsmiOpenDir.Name = "tsmiOpenDir";
+        tsmiOpenDir.Size = new System.Drawing.Size(199, 22);
+        tsmiOpenDir.Text = "画像フォルダを開く (&F)";
+        tss01.Name = "tss01";
+        tss01.Size = new System.Drawing.Size(196, 6);
+        tsmiAllDelete.Name = "tsmiAllDelete";
+        tsmiAllDelete.Size = new System.Drawing.Size(199, 22);
+        tsmiAllDelete.Text = "すべて削除する (&L)";
+        tsmiReset.Name = "tsmiReset";
+        tsmiReset.Size = new System.Drawing.Size(199, 22);
+        tsmiReset.Text = "初期設定に戻す (&R)";
+        cmsLocation.ImageScalingSize = new System.Drawing.Size(20, 20);
+        cmsLocation.Name = "cmsLocation";
+        cmsLocation.Size = new System.Drawing.Size(61, 4);
+        cmsLocation.Opening += new System.ComponentModel.CancelEventHandler(CmsLocationOpening);
+        cmsLocation.ItemClicked += new System.Windows.Forms.ToolStripItemClickedEventHandler(CmsLocationItemClicked);
+        cmsSize.ImageScalingSize = new System.Drawing.Size(20, 20);
+        cmsSize.Name = "contextMenuStrip1";
+        cmsSize.Size = new System.Drawing.Size(61, 4);
+        cmsSize.Opening += new System.ComponentModel.CancelEventHandler(CmsSizeOpening);
+        cmsSize.ItemClicked += new System.Windows.Forms.ToolStripItemClickedEventHandler(CmsSizeItemClicked);
+        flpPanel.AllowDrop = true;
+        flpPanel.AutoScroll = true;
+        flpPanel.ContextMenuStrip = cmsEdit;
+        flpPanel.Dock = System.Windows.Forms.DockStyle.Fill;
+        flpPanel.Location = new System.Drawing.Point(0, 0);
+        flpPanel.Name = "flpPanel";
+        flpPanel.Size = new System.Drawing.Size(484, 371);
+        flpPanel.TabIndex = 2;
+        flpPanel.DragDrop += new System.Windows.Forms.DragEventHandler(ControlDragDrop);
+        flpPanel.DragEnter += new System.Windows.Forms.DragEventHandler(ControlDragEnter);
+        ssMessage.ImageScalingSize = new System.Drawing.Size(20, 20);
+        ssMessage.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { tsslMessage });
+        ssMessage.Location = new System.Drawing.Point(0, 413);
+        ssMessage.Name = "ssMessage";
+        ssMessage.Size = new System.Drawing.Size(484, 22);
+        ssMessage.SizingGrip = false;
+        ssMessage.TabIndex = 7;
+        tsslMessage.Font = new System.Drawing.Font("Yu Gothic UI", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, (byte)128);
+        tsslMessage.Name = "tsslMessage";
+        tsslMessage.Size = new System.Drawing.Size(469, 17);
+        tsslMessage.Spring = true;
+        tsslMessage.Text = "tsslMessage";
+        tsslMessage.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+        btSave.DialogResult = System.Windows.Forms.DialogResult.OK;
+        btSave.Location = new System.Drawing.Point(234, 7);
+        btSave.Name = "btSave";
+        btSave.Size = new System.Drawing.Size(100, 24);
+        btSave.TabIndex = 2;
+        btSave.Text = "保存";
+        btSave.UseVisualStyleBackColor = true;
+        btCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+        btCancel.Location = new System.Drawing.Point(351, 7);
+        btCancel.Name = "btCancel";
+        btCancel.Size = new System.Drawing.Size(100, 24);
+        btCancel.TabIndex = 3;
+        btCancel.Text = "キャンセル";
+        btCancel.UseVisualStyleBackColor = true;
+        pnButtons.Controls.Add(btCancel);
+        pnButtons.Controls.Add(btSave);
+        pnButtons.Dock = System.Windows.Forms.DockStyle.Bottom;
+        pnButtons.Location = new System.Drawing.Point(0, 371);
+        pnButtons.Name = "pnButtons";
+        pnButtons.Size = new System.Drawing.Size(484, 42);
+        pnButtons.TabIndex = 8;
+        AcceptButton = btSave;
+        this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
+        this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
+        CancelButton = btCancel;
+        ClientSize = new System.Drawing.Size(484, 435);
+        Controls.Add(flpPanel);
+        Controls.Add(ssMessage);
+        Controls.Add(pnButtons);
+        Font = new System.Drawing.Font("Yu Gothic UI", 9F);
+        FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+        MaximizeBox = false;
+        MinimizeBox = false;
+        Name = "StockImageEditor";
+        Text = "保存する画像のサイズと位置";
+        cmsEdit.ResumeLayout(false);
+        ssMessage.ResumeLayout(false);
+        ssMessage.PerformLayout();
+        pnButtons.ResumeLayout(false);
+        ResumeLayout(false);
+        PerformLayout();
+    }
+}

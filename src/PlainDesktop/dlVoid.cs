@@ -1,0 +1,6 @@
+using System.Windows.Forms;
+
+namespace PlainDesktop
+{
+	delegate void dlVoid();
+}
