@@ -274,6 +274,7 @@ namespace Library {
 			// Leaves a 1-pixel frame for the border. A 100x30 button gives a 98x28 image area
 			// starting at (1,1).
 			Rectangle rcBmp = new Rectangle(1, 1, Width - 2, Height - 2);
+			if (Parent == null) return;
 			gr.Clear(Parent.BackColor);
 			/**<summary>テキスト描画開始位置。</summary>*/
 			float x = 0, y = 0;
@@ -375,7 +376,9 @@ namespace Library {
 		internal enum ETextEdge {
 			None,
 			LeftTop,
-			FourCorners
+			FourCorners,
+			White = FourCorners,
+			Edge = FourCorners
 		}
 		internal static void DrawTextEdge(Graphics gr, string str, float fX, float fY, StringFormat format, CTextEdge edge, Size size, Font font, Brush brush) {
 			// The edge is drawn into a bitmap scaled down by Softness and then drawn scaled up.

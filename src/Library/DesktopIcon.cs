@@ -257,7 +257,7 @@ namespace Library {
             if(!ret && Program.develop) {
                 int err = Marshal.GetLastWin32Error();
                 MsgBoxA.MBox("DesktopIcon.SetPositionImage(): PostMessage(hSysListView32, LVM_SETITEMPOSITION) failed. "
-                    + string.Format("error {0} {1}", err, NativeMethods.sError(err)));
+                    + string.Format("error {0} {1}", err, Util.sWin32Error(err)));
             }
             return ret;
         }
@@ -321,7 +321,7 @@ namespace Library {
                     int err = Marshal.GetLastWin32Error();
                     MsgBoxA.MBox(
                         string.Format("DesktopIcon.Refresh(): PostMessage() failed."
-                        + " error {0} {1}", err, NativeMethods.sError(err)));
+                        + " error {0} {1}", err, Util.sWin32Error(err)));
                 }
                 return;
             }
@@ -331,7 +331,7 @@ namespace Library {
                 int err = Marshal.GetLastWin32Error();
                 MsgBoxA.MBox(
                     string.Format("DesktopIcon.Refresh(): PostMessage() failed."
-                    + " error {0} {1}", err, NativeMethods.sError(err)));
+                    + " error {0} {1}", err, Util.sWin32Error(err)));
             }
         }//func.CallMenu
 
@@ -357,7 +357,7 @@ namespace Library {
         }
 
         /// <summary>アイコン名が右にあるか下にあるか</summary>
-        internal bool IsNameRight(int? wStyle) {
+        internal bool IsNameRight(int? wStyle = null) {
             return IsStyle(wStyle, LVS_SMALLICON);
         }
 
@@ -561,7 +561,7 @@ namespace Library {
             return needRefresh;
         }//func.DesktopIconSize(int size)
 
-        internal bool IsSnapToGrid(int? exStyle) {
+        internal bool IsSnapToGrid(int? exStyle = null) {
             // A null exStyle reads the current extended style from the control.
             return ((exStyle ?? ExtendedListViewStyle) & (int)NativeMethods.LVS_EX_SNAPTOGRID) == (int)NativeMethods.LVS_EX_SNAPTOGRID;
         }

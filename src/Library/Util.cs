@@ -21,7 +21,7 @@ using System.Windows.Forms;
 
 namespace Library {
     //----------------------------------------------------------------------
-    internal static class Util {
+    internal static partial class Util {
         //------------------------------------------------------------------
         private const string SizeUnit = "KMGTPEZY";
         private const string KeyN = "1234567890";
@@ -298,51 +298,6 @@ namespace Library {
 				sExt, null, sbBuffer, ref nBuffLength);
 			return sbBuffer.ToString();
 		}
-			#region AssocStr	//	AssocQueryStringW の引数
-			private enum AssocStr {
-				Command = 1,
-				Executable,
-				FriendlyDocName,
-				FriendlyAppName,
-				NoOpen,
-				ShellNewValue,
-				DDECommand,
-				DDEIfExec,
-				DDEApplication,
-				DDETopic,
-				InfoTip,
-				QuickTip,
-				TileInfo,
-				ContentType,
-				DefaultIcon,
-				ShellExtension,
-				DropTarget,
-				DelegateExecute,
-				SupportedUriProtocols,
-				Max,
-			}
-			#endregion
-			//--------------------------------------------------------------
-			#region AssocF	//	AssocQueryStringW の引数
-			[Flags] private enum AssocF {
-				None					= 0,
-				Init_NoRemapCLSID		= 0x1,
-				Init_ByExeName			= 0x2,
-				Open_ByExeName			= 0x2,
-				Init_DefaultToStar		= 0x4,
-				Init_DefaultToFolder	= 0x8,
-				NoUserSettings			= 0x10,
-				NoTruncate				= 0x20,
-				Verify					= 0x40,
-				RemapRunDll				= 0x80,
-				NoFixUps				= 0x100,
-				IgnoreBaseClass			= 0x200,
-				Init_IgnoreUnknown		= 0x400,
-				Init_FixedProgId		= 0x800,
-				IsProtocol				= 0x1000,
-				InitForFile				= 0x2000,
-			}
-			#endregion
 		#endregion
 		//------------------------------------------------------------------
 		#region MixColor
@@ -504,7 +459,7 @@ namespace Library {
 			/// <param name="bActive">親がアクティブならShow()しない。</param>
 			/// <param name="ctMenu">コンテキストメニュー。</param>
 			/// <returns>表示OKならtrue。</returns>
-			internal static bool bNeedShow(Form oForm, bool bActive, ContextMenuStrip ctMenu = null) {
+			internal static bool bNeedShow(Form oForm, bool bActive = false, ContextMenuStrip ctMenu = null) {
 			bool bNeedShow = true;
 			if (oForm == null) return true;
 			if (oForm.WindowState == FormWindowState.Minimized) return true;
@@ -562,6 +517,36 @@ namespace Library {
 			}
 			if (bSecond) sFormat += ":ss";
 			return !bFormat ? dtDate.ToString(sFormat) : sFormat;
+		}
+		#endregion
+		//------------------------------------------------------------------
+		#region SpanStr()
+		/// <summary>
+		/// 時間間隔を、0 でない最大の単位から units 個の単位（日、時間、分、秒）で文字列化する。
+		/// 例: 3日 4時間。
+		/// </summary>
+		/// <param name="lang">'j' は日本語の単位、以外は d, h, m, s。</param>
+		/// <param name="bZero">0 の単位も書く。</param>
+		internal static string SpanStr(TimeSpan span, char lang, int units, bool bZero) {
+			string[] saUnit = lang == 'j' ? new string[] { "日", "時間", "分", "秒" } : new string[] { "d", "h", "m", "s" };
+			int[] naVal = { span.Days, span.Hours, span.Minutes, span.Seconds };
+			string s = null;
+			int i = Array.FindIndex(naVal, n => n != 0);
+			for (int j = 0; 0 <= i && i < naVal.Length && j < units; i++, j++) {
+				if (naVal[i] != 0 || bZero) s += (s == null ? null : " ") + naVal[i] + saUnit[i];
+			}
+			return s ?? "0" + saUnit[3];
+		}
+		#endregion
+		//------------------------------------------------------------------
+		#region TextSortMrgn()
+		/// <summary>
+		/// メニュー項目に並べ替えの値を付ける。margin なら右側の余白（ショートカット・キーの欄）に、
+		/// 以外は名前の次の行に付ける。sortVal が null なら付けない（前回の値は消す）。Text は名前を設定済みのこと。
+		/// </summary>
+		internal static void TextSortMrgn(this ToolStripMenuItem tsmi, string sortVal, bool margin) {
+			tsmi.ShortcutKeyDisplayString = margin ? sortVal : null;
+			if (!margin && sortVal != null) tsmi.Text += "\r\n" + sortVal;
 		}
 		#endregion
 		//------------------------------------------------------------------
@@ -702,10 +687,10 @@ namespace Library {
 		}
 
 		internal static Exception NewWin32Exception(string exc) {
-			return new Exception(exc + " failed.\r\n" + NativeMethods.sError());
+			return new Exception(exc + " failed.\r\n" + Util.sWin32Error());
 		}
 
-		internal static IntPtr ForegroundWin(IntPtr hWnd) {
+		internal static IntPtr ForegroundWin(this IntPtr hWnd) {
 			IntPtr handle = NativeMethods.GetForegroundWindow();
 
 			//対象のウィンドウがフォアグランドウィンドウでなければ処理を継続します
@@ -764,7 +749,7 @@ namespace Library {
 		/// </summary>
 		/// <returns></returns>
 		internal static string LastWin32Error() {
-			return NativeMethods.sError(Marshal.GetLastWin32Error());
+			return Util.sWin32Error(Marshal.GetLastWin32Error());
 		}
 
 		internal static int GetWinText(IntPtr hWnd, out string text) {

@@ -484,7 +484,7 @@ namespace PlainDesktop
 					// empty.
 					if(aui.MatchImage == EMatchImage.ColorSingle)
 					{
-						sub = "色 " + d + " " + ((aui.MatchColorType == EMatchColorType.None)? "未設定" :
+						sub = "色 " + d + " " + ((aui.MatchColorType == EColorType.None)? "未設定" :
 							MatchColorStr(aui.MatchColorType, aui.MatchColorColor));
 					}
 					if(aui.MatchImage == EMatchImage.ColorMulti)
@@ -493,7 +493,7 @@ namespace PlainDesktop
 						int nColors = 0;
 						foreach(var c in aui.MatchColorNumA)
 						{
-							if(c.MatchColorType != EMatchColorType.None) nColors++;
+							if(c.MatchColorType != EColorType.None) nColors++;
 						}
 						sub = string.Format("{0} 色 {1}", nColors, d);
 					}

@@ -388,9 +388,9 @@ namespace PlainDesktop {
 				// time.
 				var pre = all == null ? null : all.Find(a => a.Entry == entry);
 				if(pre == null) { //追加
-					fu(ref sAdded, auto);
+					AppendName(ref sAdded, auto);
 				} else if(!CAutoItem.Same(auto, pre, true)) { //更新
-					fu(ref sChanged, auto);
+					AppendName(ref sChanged, auto);
 				} else continue;
 				auto.Modify = dtApplied; //更新日時
 			}
@@ -398,7 +398,7 @@ namespace PlainDesktop {
 			//削除に関して文字列作成
 			if(all != null) for(int i = 0; i < all.Count; i++) { var auto = all[i];
 				var entry = auto.Entry;
-				if(LsAutoTmp.Find(a => a.Entry == entry) == null) fu(ref sRemoved, auto);
+				if(LsAutoTmp.Find(a => a.Entry == entry) == null) AppendName(ref sRemoved, auto);
 			}
 
 			//.. 自動リストを更新
@@ -581,7 +581,7 @@ namespace PlainDesktop {
 			Rectangle rcBounds = Bounds;
 			// Extended frame bounds exclude the invisible resize border that Bounds includes. A
 			// nonzero HRESULT leaves the location as it is.
-			int hr = Library.NativeMethods.DwmGetWindowAttribute(Handle, NativeMethods.DWMWA.EXTENDED_FRAME_BOUNDS, out var rc, NativeMethods.RECT.SizeOf);
+			int hr = Library.NativeMethods.DwmGetWindowAttribute(Handle, NativeMethods.DWMWA.EXTENDED_FRAME_BOUNDS, out NativeMethods.RECT rc, NativeMethods.RECT.SizeOf);
 			if(hr != 0) return;
 			Util.bAdjustLocation(new Rectangle(rc.Left, rc.Top, rc.Width, rc.Height), Screen.FromControl(this).WorkingArea, out var pt);
 			// The border offset is added back. For example, with Bounds.Left 100 and a frame left

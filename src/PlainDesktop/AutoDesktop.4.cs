@@ -370,10 +370,10 @@ namespace PlainDesktop {
 			} finally {
 				error = msg;
 			}
-			if(aui.MatchColor != EMatch.Off) {
+			if(aui.MatchColor != EColor.Off) {
 				switch(aui.MatchImage) {
 				case EMatchImage.ColorSingle:
-					if(aui.MatchColorType == EMatchColor.None) {
+					if(aui.MatchColorType == EColorType.None) {
 						error = $"自動項目「{aui.Name}」のウインドウ条件に「色」が指定されていますが、色の値が入力されていません。オンにできません。";
 						return false;
 					}
@@ -381,7 +381,7 @@ namespace PlainDesktop {
 				case EMatchImage.ColorMulti:
 					bool fColor = false;
 					foreach(var item in aui.MatchColorNumA) {
-						fColor = item.MatchColorType != EMatchColor.None;
+						fColor = item.MatchColorType != EColorType.None;
 						if(fColor) break;
 					}
 					if(!fColor) {

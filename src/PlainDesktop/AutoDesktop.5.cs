@@ -543,7 +543,8 @@ internal partial class AutoDesktop
 
         var fix = img ? Stgs.PickImageFix : Stgs.PickColorFix;
         // The three end handlers are combined into one multicast delegate and run in that order.
-        Action end = new Action(EndPicking) + new Action(EndPicked) + new Action(EndCanceled);
+        var done = new CPickImageDone { form = this, mcn = mcn, mci = mci, img = img, imgSz = sz };
+        Action end = new Action(done.StorePicked) + new Action(done.UpdateMatchColor) + new Action(done.PickImageClosed);
         fmPickImage.Show(prev, sz, fix, end);
     }
 
@@ -829,7 +830,7 @@ internal partial class AutoDesktop
             {
                 // Patrol is needed when any item that is on matches size, location, colour or
                 // data.
-                mp = a.MatchSize || a.MatchLoc || a.MatchColor != EColor.Off || a.MatchData != EData.Off;
+                mp = a.MatchSize || a.MatchLoc || a.MatchColor != EColor.Off || a.MatchData != EMatchData.None;
                 if (mp) break;
             }
         }

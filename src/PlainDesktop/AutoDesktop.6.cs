@@ -8,10 +8,8 @@ using static System.Math;
 
 using Library;
 using static Library.MsgBoxA;
-using static Library.FmPickColor;
 using static Library.FmPickImage;
 using static Library.Util;
-using static Library.Com;
 
 namespace PlainDesktop
 {
@@ -82,35 +80,34 @@ namespace PlainDesktop
 
             // Color v
 
-            nSck = 0;
-            ls = new List<ToolStripItem>();
+            var nm = new CNmAuto { form = this, nSck = 0, ls = new List<ToolStripItem>() };
 
-            Add(Color.White);
-            Add(Color.LightGray);
-            Add(Color.Gray);
-            Add(Color.DarkGray);
-            Add(Color.Black);
+            nm.AddColorItem(Color.White);
+            nm.AddColorItem(Color.LightGray);
+            nm.AddColorItem(Color.Gray);
+            nm.AddColorItem(Color.DarkGray);
+            nm.AddColorItem(Color.Black);
 
             // SystemColors.XXX は System名前空間にもあるので注意
-            Add(SystemColors.ControlLightLight);
+            nm.AddColorItem(SystemColors.ControlLightLight);
 
-            Add(SystemColors.ControlLight);
-            Add(SystemColors.Control);
-            Add(SystemColors.ControlDark);
-            Add(SystemColors.ControlDarkDark);
-            Add(SystemColors.Desktop);
+            nm.AddColorItem(SystemColors.ControlLight);
+            nm.AddColorItem(SystemColors.Control);
+            nm.AddColorItem(SystemColors.ControlDark);
+            nm.AddColorItem(SystemColors.ControlDarkDark);
+            nm.AddColorItem(SystemColors.Desktop);
 
-            item1.DropDownItems.AddRange(ls.ToArray());
-            item1.DropDownItemClicked += ClickMenuColor;
+            item1.DropDownItems.AddRange(nm.ls.ToArray());
+            item1.DropDownItemClicked += nm.BackColorClicked;
             // 
 
             item1 = (ToolStripMenuItem)item1.
             DropDownItems.Add("全名前付き色 (&Z)");
 
-            // The counter is reset before each colour list is built. Add appends to ls, which is
+            // The counter is reset before each colour list is built. AddColorItem appends to ls, which is
             // cleared before it is reused.
-            nSck = -1;
-            ls.Clear();
+            nm.nSck = -1;
+            nm.ls.Clear();
 
             // The first pass adds the non-system colours and the second adds the system colours,
             // so the system colours come last.
@@ -122,12 +119,12 @@ namespace PlainDesktop
                     var color = Color.FromKnownColor(v);
                     if (m == 0 ? color.IsSystemColor : !color.IsSystemColor)
                         continue;
-                    Add(color);
+                    nm.AddColorItem(color);
                 }
             }
 
-            item1.DropDownItems.AddRange(ls.ToArray());
-            item1.DropDownItemClicked += ClickMenuColor;
+            item1.DropDownItems.AddRange(nm.ls.ToArray());
+            item1.DropDownItemClicked += nm.BackColorClicked;
             //
 
             item1 = (ToolStripMenuItem)b.
@@ -198,13 +195,12 @@ namespace PlainDesktop
                 {
                     // Without Shift, only the selected item is processed. With Shift held, every
                     // automation item that has an image is discarded.
-                    if (!Shift && m != iSel) continue;
+                    if (ModifierKeys != Keys.Shift && m != iSel) continue;
 
                     aui = LsAutoTmp[m];
                     if (aui.MatchImageBmp == null) continue;
 
-                    aui.MatchImageBmp.Disp();
-                    aui.MatchImageBmp = null;
+                    DisposeMatchImage(aui);
 
                     // The selected item also refreshes its size display and picture. Other items
                     // only refresh their list column.
@@ -213,7 +209,7 @@ namespace PlainDesktop
                     else
                         MatchImageSizeChanged(aui);
 
-                    if (Shift) Modified = Stgs.Modified = true;
+                    if (ModifierKeys == Keys.Shift) Modified = Stgs.Modified = true;
                 }
             };
 
@@ -628,7 +624,7 @@ namespace PlainDesktop
         internal static bool
         CheckAndPrepareRunCmd(CAutoItem aui, out string err)
         {
-            string rcs = System.Environment.ExpandEnvironmentVariables(aui.RunCmdStr);
+            string rcs = System.Environment.ExpandEnvironmentVariables(aui.RunCmdStr ?? "");
             if (rcs != null) rcs = rcs.Trim();
             if (string.IsNullOrEmpty(rcs))
             {

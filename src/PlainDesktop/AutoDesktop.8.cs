@@ -101,7 +101,7 @@ internal partial class AutoDesktop : Form {
 	/// <summary>
 	/// 状況の集計。
 	/// </summary>
-	private class CStatus {
+	internal class CStatus {
 
 		internal static EStatus Status {
 			get => Status_;
@@ -268,7 +268,7 @@ internal partial class AutoDesktop : Form {
 			// When no monitoring timer is running, the summary is written at once. Otherwise the
 			// requested kinds are OR-ed into Status and emitted later by OutLog inside the timer,
 			// which clears them.
-			if (This == null || !This.TmAutoDt.Enabled && !This.TmAutoDtDelay.Enabled) {
+			if (This == null || stay == null || !stay.TmAutoDt.Enabled && !stay.TmAutoDtDelay.Enabled) {
 				OutLog(status, false);
 				return true;
 			} else {
@@ -420,6 +420,54 @@ internal partial class AutoDesktop : Form {
 		internal void LogDevelop(string s) => form.Log(s, ELog.Develop, null);
 
 		/// <summary>
+		/// 採取した色/画像と位置を補助情報の要素に記憶する。
+		/// </summary>
+		internal void StorePicked() {
+			if (form.fmPickImage.DialogResult != DialogResult.OK) return;
+			bool o = Library.FmPickImage.Only;
+			Point cp = Cursor.Position;
+			Size sz = img ? Library.FmPickImage.ImgSize : SizeZero;
+			// 画像ではカーソルが範囲の右下。位置はクライアント座標
+			form.PickImageWin = form.FindWin(cp.X, cp.Y, sz.Width, sz.Height, out int mx, out int my, true);
+			CWin? w = form.PickImageWin;
+			if (!o && w == null) return;  // PickImageClosed でキャンセル扱い
+			CAutoItem a = form.Aui;
+			if (img) {
+				// 間接採取 (位置なし) は画面から、以外は照合と同じ読み方で
+				Library.NativeMethods.WINDOWINFO wi = o ? default : w!.WinInfo;
+				Bitmap? bmp = ReadMatchImage(o ? IntPtr.Zero : w!.hWnd, ref wi, !o && a.MatchColor == EColor.Direct,
+					o ? cp.X - sz.Width + 1 : mx, o ? cp.Y - sz.Height + 1 : my, sz, out string? error);
+				if (bmp == null) {
+					LogDevelop(error);
+					form.fmPickImage.DialogResult = DialogResult.Abort;
+					return;
+				}
+				DisposeMatchImage(a);
+				a.MatchImageBmp = bmp;
+				a.MatchImageData = null;
+				a.MatchImageSize = sz;
+				Stgs.PickImageSize = sz;
+			} else {
+				EColorType t = form.ColorTyp == EColorType.None ? EColorType.Hexdecimal : form.ColorTyp;
+				if (mcn) {
+					mci.MatchColorColor = Library.FmPickImage.Rgb;
+					mci.MatchColorType = t;
+				} else {
+					a.MatchColorColor = Library.FmPickImage.Rgb;
+					a.MatchColorType = t;
+				}
+			}
+			if (o) return;
+			if (mcn) {
+				mci.MatchColorX = mx;
+				mci.MatchColorY = my;
+			} else {
+				a.MatchColorX = mx;
+				a.MatchColorY = my;
+			}
+		}
+
+		/// <summary>
 		/// 画像/色の採取を終えた時の処理。
 		/// </summary>
 		internal void PickImageClosed() {
@@ -564,7 +612,7 @@ internal partial class AutoDesktop : Form {
 		/// <param name="e"></param>
 		internal void ToggleMatchImageSize(object? s, EventArgs e) {
 			int n = (int)((ToolStripItem)s!).Tag;
-			if (n < 0 || n >= form.LsAutoTmp.Length) return;
+			if (n < 0 || n >= form.LsAutoTmp.Count) return;
 			CAutoItem a = form.LsAutoTmp[n];
 			// A non-null Tag on the label means the numeric entry is hidden. Each call flips
 			// between the two views.
@@ -601,7 +649,7 @@ internal partial class AutoDesktop : Form {
 				foreach (CAutoItem v in form.LsAutoTmp) DisposeMatchImage(v);
 			} else {
 				int n = (int)((ToolStripItem)s!).Tag;
-				if (n < 0 || n >= form.LsAutoTmp.Length) return;
+				if (n < 0 || n >= form.LsAutoTmp.Count) return;
 				DisposeMatchImage(form.LsAutoTmp[n]);
 			}
 			form.SetPbMatchImageImage(null);

@@ -267,7 +267,7 @@ namespace PlainDesktop
 			// One empty entry per colour slot, so the valid indices are 0 to cnMatchColorNum - 1.
 			for(int i = 0; i < cnMatchColorNum; i ++)
 				CmMatchColorNum.Items.Add("");
-			loMenuAddAndSet(CmsAutoDt, CmsLvAuto);
+			loMenuAddAndSet(new ContextMenuStrip[] { CmsAutoDt, CmsLvAuto });
 			Icon = Program.IconApp;
 			// Hidden while the "My" exclusion is off; double-clicking the group box toggles its
 			// visibility.
@@ -278,9 +278,9 @@ namespace PlainDesktop
 			};
 			foreach(ComboBox cb in new ComboBox[]{CmAutoSound, CmErrorSound})
 			{
-				// Entry 0 means no sound, so Sound.saSound[i] sits at combo index i + 1.
+				// Entry 0 means no sound, so Library.Sound.saSound[i] sits at combo index i + 1.
 				cb.Items.Add(" 音を出さない");
-				cb.Items.AddRange(Sound.saSound);
+				cb.Items.AddRange(Library.Sound.saSound);
 			}
 			// The saved tab is restored only in Full mode; UntilExit keeps the page only while the
 			// process runs.
@@ -548,7 +548,7 @@ namespace PlainDesktop
 				string	s				= cb == CmAutoSound ? Stgs.AtAutoSound : Stgs.AtErrorSound;
 				// A sound name that is null or not in the list gives -1, which selects entry 0,
 				// "no sound".
-				int i				= s == null ? -1 : Array.FindIndex( Sound.saSound, se => se == s);
+				int i				= s == null ? -1 : Array.FindIndex( Library.Sound.saSound, se => se == s);
 				if(Stgs.SoundMonitor) cb.Enabled = false;
 				cb.SelectedIndex		= i + 1;
 				cb.Enabled				= true;

@@ -88,6 +88,8 @@ class CAutoDtStgs {
 	[DataMember]	internal ETimeUnit			DetectIntervalUnit = ETimeUnit.Hour;
 	[DataMember]	internal bool				GrTranspAuto;
 	[DataMember]	internal bool				GrTranspOther;
+	/// <summary>変更有り (保存しない)</summary>
+	internal bool	Modified;
 	/// <summary>
 	/// Serialization does not run constructors or field initializers. So a record stored without
 	/// LogLines keeps LogCharsMax and LogCharsLim at 0.

@@ -4,10 +4,10 @@ using System.Drawing;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
-using Library.FormTransparent;
-using Library.MouseHook;
-using Library.TooltipA;
+using static Library.MouseHook;
+using static Library.TooltipA;
 using VirtualDesktop;
+using static PlainDesktop.DesktopPanel;
 
 internal class CTmIconTag
 {

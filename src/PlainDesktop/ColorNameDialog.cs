@@ -234,7 +234,7 @@ namespace PlainDesktop {
 			System.Drawing.Color? color = SetLbColor();
 			btOk.Enabled = color != null;
 			if (color != null && cxDirect.Checked) {
-				Program.SetSimpleColor(color.Value);
+				Program.SetSimpleColor(color.Value, true, true);
 				direct = color;
 			}
 		}

@@ -15,21 +15,9 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using Microsoft.Win32;
 using MsgBox = Library.MsgBoxA;
-using static Library.IconUtil;
-using static Library.Web;
-using static Library.XmlUtilA;
+using Library;
 using static Library.Util;
-using static Library.Win32Util;
-using static Library.Win32Api;
-using static Library.Win32Api.User;
-using static Library.GraphicsUtil;
-using static Library.FormUtil;
-using static Library.Posi;
 using static Library.TooltipA;
-using static Library.TileDrawA;
-using static PlainDesktop.ZTileDefine;
-using static Library.CListAddition;
-using static PlainDesktop.CTipResource;
 using VirtualDesktop;
 
 #pragma warning disable CA1416 // プラットフォームの互換性を検証

@@ -816,14 +816,14 @@ partial class DesktopPanel: Form
 		return (ipos >= 0 ? s.Substring(0, ipos) : s).TrimEnd();
 	}
 
-	void ShowInfoTipPanel(string info)
+	void ShowInfoTipPanel(string text)
 	{
 		Point pt = this.Visible && WindowState != FormWindowState.Minimized ? LocPanelTip() :
 			new Point(Cursor.Position.X - 5, Cursor.Position.Y - 5);
-		TipA.Show(this, null, info, Library.TooltipA.SHSTOCKICONID.INFO, pt);
+		TipA.Show(this, null, text, Library.TooltipA.SHSTOCKICONID.INFO, pt);
 	}
 
-	void SetDtBtTip(CDtButton dtbt, bool cur)
+	void SetDtBtTip(CDtButton dtbt, bool cur = false)
 	{
 		CDesktop dt = dtbt.Desktop;
 		string tip = null;

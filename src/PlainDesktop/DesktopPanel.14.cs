@@ -9,7 +9,7 @@ using System.Security.Cryptography;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Library;
-using Library.TooltipA;
+using static Library.TooltipA;
 
 namespace PlainDesktop
 {
@@ -537,7 +537,7 @@ namespace PlainDesktop
                 else
                     name = RegexUnescapeOne(DesktopName(cnt));
                 string item_text = name == null ? null : name.Replace("&", "&&");
-                if (Program.oSave.MenuAccessKey != EMenuAccessKey.None)
+                if (Program.oSave.MenuAccessKey != EAccessKey.None)
                     item_text += Util.Ack(cnt);
                 // Menu items are reused and added as needed; items past the current count are
                 // hidden, not removed.
@@ -682,7 +682,7 @@ namespace PlainDesktop
         }
 
         // バックカラーを透明にする
-        void SetBackColorTransparent(bool transp, bool? restart)
+        void SetBackColorTransparent(bool transp, bool? restart = null)
         {
             // hadSetting is true only when the mode actually changes; the opaque colour is saved
             // and the location handler added just once, so repeated calls do not subscribe it

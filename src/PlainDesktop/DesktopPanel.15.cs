@@ -3,8 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Library;
-using Samples.VDManager;
-using static Library.XmlSerializerA;
 
 namespace PlainDesktop
 {
@@ -122,7 +120,7 @@ namespace PlainDesktop
 				NativeMethods.SystemParametersInfo( 0x0049 /* SPI_SETANIMATION */, AniInfo.cbSize, ref AniInfo, 0x0002 /* SPIF_SENDCHANGE */ );
 			if( !ret && Program.develop )
 			{
-				MsgBoxA.MBox( "SetAnimation(): SystemParametersInfo(): " + NativeMethods.sError( ) );
+				MsgBoxA.MBox( "SetAnimation(): SystemParametersInfo(): " + Util.sWin32Error() );
 			}
 			// Reads the setting back to confirm the change took effect; this check runs only in
 			// develop mode.
@@ -137,7 +135,7 @@ namespace PlainDesktop
 		{
 			if( !NativeMethods.SystemParametersInfo( 0x0048 /* SPI_GETANIMATION */, AniInfo.cbSize, ref AniInfo, 0 ) && Program.develop )
 			{
-				MsgBoxA.MBox( "AnimationSetting(): SystemParametersInfo(): " + NativeMethods.sError( ) );
+				MsgBoxA.MBox( "AnimationSetting(): SystemParametersInfo(): " + Util.sWin32Error() );
 			}
 
 			return AniInfo.iMinAnimate != 0 ? true : false;

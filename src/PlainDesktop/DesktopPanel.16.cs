@@ -590,7 +590,7 @@ namespace PlainDesktop
                     string name = MyDtItem.Dts[i].Name ?? DefaultDesktopHeader + (i + 1);
                     // "&" is doubled so the menu shows it literally instead of as an access key.
                     string text = RegexUnescapeOne(name).Replace("&", "&&");
-                    if (Program.oSave.MenuAccessKey != EMAccKey.None) text += Util.Ack(i);
+                    if (Program.oSave.MenuAccessKey != EAccessKey.None) text += Util.Ack(i);
 
                     foreach (var tsmi in dtMenus)
                     {
@@ -634,7 +634,7 @@ namespace PlainDesktop
             {
                 string currN = MyDtName();
                 tsTbMyDtName.Text = MyDtItem?.NameSpecification;
-                tsmiMyDtBank.Text = "バンク " + (Program.oSave.MenuAccessKey == EMAccKey.None ? currN : currN + " (&B)");
+                tsmiMyDtBank.Text = "バンク " + (Program.oSave.MenuAccessKey == EAccessKey.None ? currN : currN + " (&B)");
                 var items = tsmiMyDtBank.DropDownItems;
                 // Menu items are reused and only hidden beyond the bank size, so shrinking the
                 // bank count does not delete them.
@@ -653,7 +653,7 @@ namespace PlainDesktop
                         var item = oSave.MyDesktop.Items[i];
                         string text = MyDtName(i).Replace("&", "&&")
                             + (IsRegistedMyDtItem(item) ? "  数 " + item.Dts.Length : "  未登録");
-                        if (Program.oSave.MenuAccessKey != EMAccKey.None) text += Util.Ack(i);
+                        if (Program.oSave.MenuAccessKey != EAccessKey.None) text += Util.Ack(i);
                         tsi.Text = text;
                         tsi.Checked = i == oSave.MyDesktop.Bank;
                         GetMyDesktopText(item, out string t1, out string t2);

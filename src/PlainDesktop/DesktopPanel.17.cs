@@ -13,7 +13,6 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Library;
-using GetClipboard = Library.Util.GetClipboard;
 using Color = System.Drawing.Color;
 using Keys = System.Windows.Forms.Keys;
 using Point = System.Drawing.Point;
@@ -369,6 +368,17 @@ namespace PlainDesktop
 			private const string fileName = "KeyCommand.txt";
 			internal static Process editProc;
 			private static bool closeKeyCode;
+			/// <summary>
+			/// キー操作編集ファイル
+			/// </summary>
+			private static string editFile => Path.Combine(Program.MyDataDir, fileName);
+			private static readonly Encoding editEncoding = Encoding.UTF8;
+
+			/// <summary>
+			/// 既定で有効なキー操作：無確認の削除 2 つ以外の全て
+			/// </summary>
+			internal static readonly EKeyCmd[] Default = Array.FindAll((EKeyCmd[])Enum.GetValues(typeof(EKeyCmd)),
+				k => k != EKeyCmd.RemoveDt && k != EKeyCmd.RemoveAllDt);
 
 			/// <summary>
 			/// Registers itself in oSave before filling Items, because ParseKey and SetDefault read
@@ -541,6 +551,98 @@ namespace PlainDesktop
 				}
 
 				return error == null;
+			}
+
+			/// <summary>
+			/// キー操作編集プロセス終了時：編集ファイルを読み取る
+			/// </summary>
+			private static void EditProcExited(object sender, EventArgs e)
+			{
+				int code = editProc.ExitCode;
+				editProc.Dispose();
+				editProc = null;
+				// Edit で開いたキーコードは閉じる
+				if (closeKeyCode && FmKeyCode.This != null && FmKeyCode.This.Visible) FmKeyCode.This.Close();
+
+				string error = null;
+				string[] lines = null;
+				bool remake = false;
+				string[] options = (string[])saKeyCmd.Clone();
+
+				if (code == 0 || MsgBoxA.MBox(DtPanel, "キー操作編集プロセスはコード " + code.ToString() + " で終了しました。\r\nファイルを読み取りますか？",
+					MsgBoxA.MBBtns.YesNo) == DialogResult.Yes)
+				{
+					try { lines = File.ReadAllLines(editFile, editEncoding); }
+					catch (Exception ex) { error = "キー操作編集ファイルの読み込みに失敗しました。\r\n" + ex.Message; }
+				}
+
+				if (lines != null)
+				{
+					int i;
+					for (i = 0; i < lines.Length; i++)
+					{
+						string s = lines[i].Trim();
+						if (s.Length == 0 || s[0] == ';' || s[0] == '；') continue;
+						// “名前  [キー修飾+]キー: 表示”、後半が空白なら既定
+						string[] sp = s.Split(new char[] { ' ', '\t' }, 2);
+						int k;
+						for (k = 0; k < KeyCmdLength && ((EKeyCmd)k).ToString() != sp[0]; k++) { }
+						if (k == KeyCmdLength) break;
+						string opt = sp.Length < 2 ? "" : sp[1].Trim();
+						options[k] = opt == "" ? saKeyCmdDefault[k] : opt;
+					}
+					if (i != lines.Length)
+					{
+						error = "キー操作の記述が不正です。\r\n" + (i + 1).ToString() + "行目、" + lines[i];
+						remake = true;
+					}
+					else
+					{
+						string[] last = saKeyCmd;
+						saKeyCmd = options;
+						error = ParseKey();
+						if (error != null)
+						{
+							// キーが不正なら編集前に戻す
+							saKeyCmd = last;
+							ParseKey();
+							remake = true;
+						}
+					}
+				}
+
+				bool del = false;
+				if (error != null)
+				{
+					string msg = remake ? error + "\r\n\r\n修正しますか？" +
+						"\r\n\r\n［はい(Y)］修正する" +
+						"\r\n［いいえ(N)］全てを編集開始時に戻して編集し直す" +
+						"\r\n［キャンセル］編集をキャンセルする" :
+						error;
+					DialogResult dr = MsgBoxA.MBox(DtPanel, msg, remake ? MsgBoxA.MBBtns.YesNoCancel : MsgBoxA.MBBtns.OK);
+					if (dr == DialogResult.No)
+						del = true;
+					else if (dr != DialogResult.Yes)
+						remake = false;
+				}
+
+				if (remake)
+				{
+					if (del)
+						try { File.Delete(editFile); } catch { }
+					Edit(true, false);
+					return;
+				}
+				if (error == null && lines != null)
+				{
+					try { File.Delete(editFile); } catch { }
+					CKeyCmdItem[] items = oSave.KeyCommand.Items;
+					for (int i = 0; i < KeyCmdLength; i++)
+						items[i].Option = saKeyCmd[i] == saKeyCmdDefault[i] ? null : saKeyCmd[i];
+					DtPanel.SetMenuKeyCommand();
+					DtPanel.SetTipKeyCmd();
+				}
+				DtPanel.tsmiKeyCmdEdit.Enabled = true;
 			}
 		}
 

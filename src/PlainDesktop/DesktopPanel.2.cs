@@ -11,7 +11,6 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 
 using Library;
-using static Library.PInvoke;
 
 namespace PlainDesktop
 {

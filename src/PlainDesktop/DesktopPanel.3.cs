@@ -36,7 +36,7 @@ namespace PlainDesktop
       // parse failure or a value whose magnitude is over max.
       string[] strArray = Program.NormalizeString(tstb.Text).Split(',');
       string msg = (string) null;
-      string errMseg = "「" + this.MenuText((ToolStripItem) tstb.OwnerItem) + "」";
+      string errMseg = "「" + MenuText((ToolStripItem) tstb.OwnerItem) + "」";
       try {
         if (strArray.Length != 4)
         {
@@ -65,7 +65,7 @@ namespace PlainDesktop
         // The error tip is shown from the finally block, so every early return that set msg
         // reports to the user exactly once. A successful parse leaves msg null and shows nothing.
         if (msg != null)
-          DesktopPanel.ShowErrorTip((Control) this, msg);
+          DesktopPanel.ShowErrorTip(this, msg);
       }
     }
 
@@ -142,7 +142,7 @@ namespace PlainDesktop
       int oX;
       int oY;
       this.GetIconDistanceAndOffset(new NativeMethods.RECT?(), out dX, out dY, out oX, out oY);
-      tip = this.MenuText((ToolStripItem) this.tsmiDtIconDistance) + "  " + dX.ToString() + " x " + dY.ToString() + " (" + this.tsTbDtIconDistance.Text + ")" + "\r\n" + this.MenuText((ToolStripItem) this.tsmiDtIconOffset) + "  " + oX.ToString() + ", " + oY.ToString() + " (" + this.tsTbDtIconOffset.Text + ")";
+      tip = MenuText((ToolStripItem) this.tsmiDtIconDistance) + "  " + dX.ToString() + " x " + dY.ToString() + " (" + this.tsTbDtIconDistance.Text + ")" + "\r\n" + MenuText((ToolStripItem) this.tsmiDtIconOffset) + "  " + oX.ToString() + ", " + oY.ToString() + " (" + this.tsTbDtIconOffset.Text + ")";
 
       eSIID = new TooltipA.SHSTOCKICONID?();
     }
@@ -169,13 +169,13 @@ namespace PlainDesktop
     private string DesktopIconsText(DesktopPanel.CDesktop dt, bool simple)
     {
       int num = 0;
-      foreach (DesktopPanel.CDesktopIcon icon in dt.Icons)
+      foreach (CDesktopIcon icon in dt.Icons)
       {
         if (icon.Hide)
           ++num;
       }
       string str = string.Format("{0}、個別非表示 {1}/{2}、サイズ ", dt.ShowIcon ? (object) "表示" : (object) "非表示", (object) num, (object) dt.Icons.Length) + string.Format("{0}、名前{1}、取得 ", (object) dt.IconImageSize, dt.IconNameRight ? (object) '右' : (object) '下');
-      return str + (simple ? Util.sDateTimeSimple(dt.IconsDate, DateTime.Now, false, false, false, true) : this.sDateTime(dt.IconsDate));
+      return str + (simple ? Util.sDateTimeSimple(dt.IconsDate, DateTime.Now, false, false, false, true) : sDateTime(dt.IconsDate));
     }
 
     private bool WarnDtIconOutAreaCancel(
@@ -224,7 +224,7 @@ namespace PlainDesktop
       DesktopPanel.oSave.DtIcon.WarnOutArea = enable;
     }
 
-    private bool SwitchHideSelected(DesktopPanel.CDesktopIcon[] icons)
+    private bool SwitchHideSelected(CDesktopIcon[] icons)
     {
       int[] selectedItems = DesktopPanel.DtIcon.SelectedItems();
       if (selectedItems.Length == 0)
@@ -242,7 +242,7 @@ namespace PlainDesktop
       }
       foreach (int item in selectedItems)
       {
-        DesktopPanel.CDesktopIcon icon = icons[item];
+        CDesktopIcon icon = icons[item];
         // Each selected icon toggles its own hidden state, so a mixed selection is inverted per
         // icon rather than set to one state.
         this.HideDesktopIcon(icon, !icon.Hide, icons);
@@ -308,13 +308,13 @@ namespace PlainDesktop
       this.MenuKeepOpen = true;
     }
 
-    private void MoveToVisibleDesktopIcon(DesktopPanel.CDesktopIcon[] icons, DesktopPanel.CDesktopIcon icon)
+    private void MoveToVisibleDesktopIcon(CDesktopIcon[] icons, CDesktopIcon icon)
     {
       // Icons are matched by name, not by index. If the name is absent, nothing moves.
-      int index = Array.FindIndex<DesktopPanel.CDesktopIcon>(icons, (Predicate<DesktopPanel.CDesktopIcon>) (i => i.Name == icon.Name));
+      int index = Array.FindIndex<CDesktopIcon>(icons, (Predicate<CDesktopIcon>) (i => i.Name == icon.Name));
       if (index == -1)
         return;
-      DesktopPanel.CDesktopIcon cdesktopIcon = icons[index];
+      CDesktopIcon cdesktopIcon = icons[index];
       bool dtRight = DesktopPanel.DtIcon.IsNameRight();
       int width;
       int height;
@@ -344,7 +344,7 @@ namespace PlainDesktop
           {
             if (index2 != index)
             {
-              DesktopPanel.CDesktopIcon cdesktopIcon2 = icons[index2];
+              CDesktopIcon cdesktopIcon2 = icons[index2];
               if (!cdesktopIcon2.Hide)
                 ng = cdesktopIcon2.X + width > nativeRect.Left && cdesktopIcon2.X < nativeRect.Right && cdesktopIcon2.Y + height > nativeRect.Top && cdesktopIcon2.Y < nativeRect.Bottom;
             }
@@ -438,7 +438,7 @@ namespace PlainDesktop
       this.MenuKeepOpen = true;
       if (clickedItem == this.tsmiIconSlSort || clickedItem is ToolStripSeparator)
         return;
-      DesktopPanel.CDesktopIcon[] nameAndPositionAll = DesktopPanel.GetNameAndPositionAll();
+      CDesktopIcon[] nameAndPositionAll = DesktopPanel.GetNameAndPositionAll();
       bool flag = false;
       try
       {
@@ -455,7 +455,7 @@ namespace PlainDesktop
           bool flag1 = selectedItems1.Length != 0 && selectedItems1.Length != nameAndPositionAll.Length;
           if (flag1)
           {
-            this.selectIconsSave = new DesktopPanel.CDesktopIcon[selectedItems1.Length];
+            this.selectIconsSave = new CDesktopIcon[selectedItems1.Length];
             for (int index = 0; index < selectedItems1.Length; ++index)
               this.selectIconsSave[index] = nameAndPositionAll[selectedItems1[index]].Clone();
           }
@@ -471,11 +471,11 @@ namespace PlainDesktop
             if (!flag4)
               DesktopPanel.DtIcon.Hide();
             bool sh = !flag2;
-            foreach (DesktopPanel.CDesktopIcon icon in nameAndPositionAll)
+            foreach (CDesktopIcon icon in nameAndPositionAll)
             {
               // The restore matches by name, because indexes may have shifted since the selection
               // was saved.
-              sh = Array.Find<DesktopPanel.CDesktopIcon>(this.selectIconsSave, (Predicate<DesktopPanel.CDesktopIcon>) (i => i.Name == icon.Name)) != null;
+              sh = Array.Find<CDesktopIcon>(this.selectIconsSave, (Predicate<CDesktopIcon>) (i => i.Name == icon.Name)) != null;
               DesktopPanel.DtIcon.Select(icon.Index, sh);
             }
             if (!flag4)
@@ -484,8 +484,8 @@ namespace PlainDesktop
           flag = true;
           return;
         }
-        DesktopPanel.CDesktopIcon icon1 = (DesktopPanel.CDesktopIcon) clickedItem.Tag;
-        DesktopPanel.CDesktopIcon cdesktopIcon = Array.Find<DesktopPanel.CDesktopIcon>(nameAndPositionAll, (Predicate<DesktopPanel.CDesktopIcon>) (i => i.Name == icon1.Name));
+        CDesktopIcon icon1 = (CDesktopIcon) clickedItem.Tag;
+        CDesktopIcon cdesktopIcon = Array.Find<CDesktopIcon>(nameAndPositionAll, (Predicate<CDesktopIcon>) (i => i.Name == icon1.Name));
         if (cdesktopIcon != null)
         {
           DesktopPanel.DtIcon.Select(cdesktopIcon.Index, !((ToolStripMenuItem) clickedItem).Checked);
@@ -523,16 +523,16 @@ namespace PlainDesktop
       width = rect.Width;
     }
 
-    private static DesktopPanel.CDesktopIcon[] GetNameAndPositionAll()
+    private static CDesktopIcon[] GetNameAndPositionAll()
     {
-      DesktopPanel.CDesktopIcon[] nameAndPositionAll = DesktopPanel.DtIcon.GetNameAndPositionAll();
+      CDesktopIcon[] nameAndPositionAll = DesktopPanel.DtIcon.GetNameAndPositionAll();
       // Walking backward lets entries whose icon no longer exists be removed during the loop.
       // Surviving hidden icons report their saved position, not the position on screen.
       for (int index = DesktopPanel.loHideIcon.Count - 1; index >= 0; --index)
       {
-        DesktopPanel.CDesktopIcon h = DesktopPanel.loHideIcon[index];
+        CDesktopIcon h = DesktopPanel.loHideIcon[index];
         string name = h.Name;
-        DesktopPanel.CDesktopIcon cdesktopIcon = Array.Find<DesktopPanel.CDesktopIcon>(nameAndPositionAll, (Predicate<DesktopPanel.CDesktopIcon>) (i => i.Name == name));
+        CDesktopIcon cdesktopIcon = Array.Find<CDesktopIcon>(nameAndPositionAll, (Predicate<CDesktopIcon>) (i => i.Name == name));
         if (cdesktopIcon == null)
           DesktopPanel.loHideIcon.RemoveAt(index);
         else
@@ -550,7 +550,7 @@ namespace PlainDesktop
       DesktopPanel.EHideIcon hidePos = DesktopPanel.oSave.DtIcon.HidePos;
       if (hidePos == DesktopPanel.EHideIcon.None)
         return;
-      DesktopPanel.CDesktopIcon[] allPositionsOnly = DesktopPanel.DtIcon.GetNameAndPositionAll();
+      CDesktopIcon[] allPositionsOnly = DesktopPanel.DtIcon.GetNameAndPositionAll();
       if (allPositionsOnly.Length == 0)
       {
         // With no desktop icons, the hidden list is cleared because none of its names can match.
@@ -586,10 +586,10 @@ namespace PlainDesktop
           }
           ready = true;
         });
-        foreach (DesktopPanel.CDesktopIcon cdesktopIcon in allPositionsOnly)
+        foreach (CDesktopIcon cdesktopIcon in allPositionsOnly)
         {
           string name = cdesktopIcon.Name;
-          if (DesktopPanel.loHideIcon.Find((Predicate<DesktopPanel.CDesktopIcon>) (i => i.Name == name)) != null)
+          if (DesktopPanel.loHideIcon.Find((Predicate<CDesktopIcon>) (i => i.Name == name)) != null)
           {
             if (!ready)
               prepare();
@@ -622,7 +622,7 @@ namespace PlainDesktop
       int dir = imageSize;
       DesktopPanel.EDtIconMove dir1 = clickedItem == this.tsmiIconMoveUp ? DesktopPanel.EDtIconMove.Up : (clickedItem == this.tsmiIconMoveDown ? DesktopPanel.EDtIconMove.Down : (clickedItem == this.tsmiIconMoveLeft ? DesktopPanel.EDtIconMove.Left : (clickedItem == this.tsmiIconMoveRight ? DesktopPanel.EDtIconMove.Right : DesktopPanel.EDtIconMove.None)));
       this.MoveDtIcon(dir1, dir, right);
-      this.SetMenuIconHideAndSelect((DesktopPanel.CDesktopIcon[]) null);
+      this.SetMenuIconHideAndSelect((CDesktopIcon[]) null);
       this.tsmiIconLineupBack.Enabled = DesktopPanel.CLineupBack.Icons != null;
       this.MenuKeepOpen = true;
     }
@@ -639,7 +639,7 @@ namespace PlainDesktop
         return false;
       this.MsgDtIconArrangeSnapIf("アイコンを指定の位置に移動することが");
       int count = DesktopPanel.DtIcon.Count;
-      List<DesktopPanel.CDesktopIcon> cdesktopIconList = new List<DesktopPanel.CDesktopIcon>();
+      List<CDesktopIcon> cdesktopIconList = new List<CDesktopIcon>();
       int val1 = 0;
       int val2 = 0;
       int posX;
@@ -658,10 +658,10 @@ namespace PlainDesktop
         int num5 = flag ? index : selectedItems[index];
         string name = DesktopPanel.DtIcon.GetName(num5);
         // Individually hidden icons are skipped, so they stay at their hide position.
-        if (DesktopPanel.loHideIcon.Find((Predicate<DesktopPanel.CDesktopIcon>) (i => i.Name == name)) == null)
+        if (DesktopPanel.loHideIcon.Find((Predicate<CDesktopIcon>) (i => i.Name == name)) == null)
         {
           DesktopPanel.DtIcon.GetPositionImage(num5, out int num6, out int num7);
-          cdesktopIconList.Add(new DesktopPanel.CDesktopIcon()
+          cdesktopIconList.Add(new CDesktopIcon()
           {
             Index = num5,
             Name = name,
@@ -678,7 +678,7 @@ namespace PlainDesktop
       int num10 = cdesktopIconList[0].Y;
       for (int index = 1; index < cdesktopIconList.Count; ++index)
       {
-        DesktopPanel.CDesktopIcon cdesktopIcon = cdesktopIconList[index];
+        CDesktopIcon cdesktopIcon = cdesktopIconList[index];
         // Min and max are tracked per axis. The else-if is enough because the first element seeds
         // both the min and the max.
         if (cdesktopIcon.X < val1_1)
@@ -730,7 +730,7 @@ namespace PlainDesktop
       bool flag1 = DesktopPanel.DtIcon.Visible && !this.IsBitDtIconShowChange(DesktopPanel.EIconShPrc.Move);
       if (flag1)
         DesktopPanel.DtIcon.Hide();
-      foreach (DesktopPanel.CDesktopIcon cdesktopIcon in cdesktopIconList)
+      foreach (CDesktopIcon cdesktopIcon in cdesktopIconList)
         DesktopPanel.DtIcon.SetPositionImage(cdesktopIcon.Index, cdesktopIcon.X + num14 + val1, cdesktopIcon.Y + num12 + val2);
       if (flag1)
         DesktopPanel.DtIcon.Show();
@@ -739,10 +739,10 @@ namespace PlainDesktop
       return true;
     }
 
-    private void SetShellDtFolderInfo(DesktopPanel.CDesktopIcon[] icons)
+    private void SetShellDtFolderInfo(CDesktopIcon[] icons)
     {
       List<Program.CDtItemInfo> dtFolderItemsInfo = Program.GetDtFolderItemsInfo();
-      foreach (DesktopPanel.CDesktopIcon cdesktopIcon in icons)
+      foreach (CDesktopIcon cdesktopIcon in icons)
       {
         string name = cdesktopIcon.Name;
         Program.CDtItemInfo cdtItemInfo = dtFolderItemsInfo.Find((Predicate<Program.CDtItemInfo>) (i => i.Name == name));
@@ -767,7 +767,7 @@ namespace PlainDesktop
       }
     }
 
-    private static string IconSortValue(DesktopPanel.CDesktopIcon icon, DesktopPanel.EDtIconSort? sort)
+    private static string IconSortValue(CDesktopIcon icon, DesktopPanel.EDtIconSort? sort)
     {
       string str;
       int x = 0;
@@ -776,7 +776,7 @@ namespace PlainDesktop
       {
         // Hidden icons take Y from their saved entry when one exists, but X is not substituted.
         // The distance therefore mixes the current X with the saved Y.
-        DesktopPanel.CDesktopIcon cdesktopIcon = icon.Hide ? DesktopPanel.loHideIcon.Find((Predicate<DesktopPanel.CDesktopIcon>) (h => h.Name == icon.Name)) ?? icon : icon;
+        CDesktopIcon cdesktopIcon = icon.Hide ? DesktopPanel.loHideIcon.Find((Predicate<CDesktopIcon>) (h => h.Name == icon.Name)) ?? icon : icon;
         x = cdesktopIcon.Y;
         double num = Math.Sqrt((double) (icon.X * icon.X + x * x));
         string str2 = !(icon.Modify < DesktopPanel.DateTimeMin) ? icon.Modify.ToString("yyyy/MM/dd HH:mm:ss") : (string) null;
@@ -798,7 +798,7 @@ namespace PlainDesktop
         DesktopPanel.EDtIconSort eDtIconSort = sort.Value & ~DesktopPanel.EDtIconSort.Descend;
         if (eDtIconSort == DesktopPanel.EDtIconSort.Y || eDtIconSort == DesktopPanel.EDtIconSort.Distance)
         {
-          DesktopPanel.CDesktopIcon cdesktopIcon = icon.Hide ? DesktopPanel.loHideIcon.Find((Predicate<DesktopPanel.CDesktopIcon>) (h => h.Name == icon.Name)) ?? icon : icon;
+          CDesktopIcon cdesktopIcon = icon.Hide ? DesktopPanel.loHideIcon.Find((Predicate<CDesktopIcon>) (h => h.Name == icon.Name)) ?? icon : icon;
           x = cdesktopIcon.Y;
         }
         switch (eDtIconSort)

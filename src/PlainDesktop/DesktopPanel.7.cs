@@ -39,8 +39,8 @@ namespace PlainDesktop
 			{
 				// The view is applied only when the switch is turned on. Turning it off leaves the
 				// current background as it is.
-				this.oSave.SwitchDefaultView ^= true;
-				if(this.oSave.SwitchDefaultView)
+				oSave.SwitchDefaultView ^= true;
+				if(oSave.SwitchDefaultView)
 				{
 					this.ApplyDesktopView();
 				}
@@ -51,7 +51,7 @@ namespace PlainDesktop
              */
 			else if(fc == this.tsmiViewSetDefault)
 			{
-				this.oDefaultView = this.CurrentDesktopView(true, false);
+				this.oDefaultView = CurrentDesktopView(true, false);
 				bUpdate = true;
 			}
 
@@ -71,7 +71,7 @@ namespace PlainDesktop
 					return;
 				}
 				this.oDefaultView = rSetColor;
-				var rDesktop = this.GetDesktop(Program.CurrentDesktopGuid);
+				var rDesktop = GetDesktop(Program.CurrentDesktopGuid);
 				// The new default is applied at once only when the current desktop has no view of
 				// its own, because a per-desktop view takes precedence.
 				if(rDesktop == null || rDesktop.View == null)
@@ -91,16 +91,16 @@ namespace PlainDesktop
 				// bKeep is raised while the dialog is open so that tmHidePanelTick does not hide
 				// the panel under it. The previous value is restored afterwards, not simply
 				// cleared.
-				bool bKeepPrev = this.bKeep;
-				this.bKeep = true;
-				CImage rSetFile = this.SelectImage(this, rImage, "既定のデスクトップ背景画像", false);
-				this.bKeep = bKeepPrev;
+				bool bKeepPrev = bKeep;
+				bKeep = true;
+				CImage rSetFile = SelectImage(this, rImage, "既定のデスクトップ背景画像", false);
+				bKeep = bKeepPrev;
 				if(rSetFile == null)
 				{
 					return;
 				}
 				this.oDefaultView = rSetFile;
-				var rDesktop = this.GetDesktop(Program.CurrentDesktopGuid);
+				var rDesktop = GetDesktop(Program.CurrentDesktopGuid);
 				if(rDesktop == null || rDesktop.View == null)
 				{
 					this.ApplyDesktopView();
@@ -113,7 +113,7 @@ namespace PlainDesktop
              */
 			else if(fc == this.tsmiViewSetAuto)
 			{
-				this.oSave.SetViewAuto ^= true;
+				oSave.SetViewAuto ^= true;
 			}
 
 			/*
@@ -121,10 +121,10 @@ namespace PlainDesktop
              */
 			else if(fc == tsmiDisableAnimation)
 			{
-				bool bSetAnimation = !this.Animation;
+				bool bSetAnimation = !Animation;
 				if(this.SetAnimation(bSetAnimation))
 				{
-					this.Animation = bSetAnimation;
+					Animation = bSetAnimation;
 				}
 			}
 
@@ -133,7 +133,7 @@ namespace PlainDesktop
              */
 			else if(fc == tsmiColorToImage)
 			{
-				this.oSave.ColorToImage ^= true;
+				oSave.ColorToImage ^= true;
 			}
 
 			/*
@@ -141,13 +141,13 @@ namespace PlainDesktop
              */
 			else if(fc == this.tsmiViewResetAll)
 			{
-				var rDesktop = this.loDtButton[Program.CurrentDesktopIndex].Desktop;
+				var rDesktop = loDtButton[Program.CurrentDesktopIndex].Desktop;
 				// The current desktop's view is read before all views are cleared. The background
 				// is reapplied only if the current desktop actually had a view to lose.
 				object rView = (rDesktop == null || rDesktop.View == null) ? null : rDesktop.View;
 				for(int i = 0; i < Program.DesktopCount; i++)
 				{
-					var rButton = this.loDtButton[i];
+					var rButton = loDtButton[i];
 					var rDtw = rButton.Desktop;
 					if(rDtw != null)
 					{
@@ -177,7 +177,7 @@ namespace PlainDesktop
              */
 			else if(fc == tsmiDtIconHideMenu)
 			{
-				bool bSetHide = !this.oSave.DtIcon.Hide;
+				bool bSetHide = !oSave.DtIcon.Hide;
 				// On builds from 16299 onward, enabling per-icon hiding needs the user's
 				// confirmation first. Cancel leaves the setting unchanged.
 				if(bSetHide && Program.Late16299)
@@ -188,7 +188,7 @@ namespace PlainDesktop
 						return;
 					}
 				}
-				this.oSave.DtIcon.Hide = bSetHide;
+				oSave.DtIcon.Hide = bSetHide;
 				if(Program.oSave.ShowTipDetail)
 				{
 					bUpdate = true;
@@ -200,10 +200,10 @@ namespace PlainDesktop
              */
 			else if(fc == tsmiDtIconLayout)
 			{
-				if(!this.oSave.DtIcon.EachDtLayout && DtIcon.IsAutoArrange())
+				if(!oSave.DtIcon.EachDtLayout && DtIcon.IsAutoArrange())
 				{
 					cmsPanel.Close();
-					string stMenu = "「" + this.MenuText(tsmiDtIconLayout) + "」";
+					string stMenu = "「" + MenuText(tsmiDtIconLayout) + "」";
 					string stMsg = "Explorer の「アイコンの自動整列」が設定されているため" + stMenu + "を有効にしてもアイコンを配置できません。再試行しますか？" + "\r\n\r\n" + "［はい(Y)］再度自動整列の解除を確認する" + "\r\n" + "［いいえ(N)］強制的に" + stMenu + "を設定する" + "\r\n" + "［キャンセル］キャンセルする" + "\r\n\r\n" + "アイコンの自動整列を解除するには、デスクトップを右クリックして「表示(V)」→「✓ アイコンの自動整列(A)」を選びます。";
 					// Yes checks auto-arrange again and stops asking once it is off. No turns the
 					// setting on anyway. Any other answer leaves the setting unchanged.
@@ -224,7 +224,7 @@ namespace PlainDesktop
 						}
 					}
 				}
-				this.oSave.DtIcon.EachDtLayout ^= true;
+				oSave.DtIcon.EachDtLayout ^= true;
 			}
 
 			/*
@@ -232,7 +232,7 @@ namespace PlainDesktop
              */
 			else if(fc == tsmiDtIconSize)
 			{
-				this.oSave.DtIcon.EachDtSize ^= true;
+				oSave.DtIcon.EachDtSize ^= true;
 			}
 
 			/*
@@ -240,7 +240,7 @@ namespace PlainDesktop
              */
 			else if(fc == tsmiDtIconStyle)
 			{
-				this.oSave.DtIcon.EachDtStyle ^= true;
+				oSave.DtIcon.EachDtStyle ^= true;
 			}
 
 			/*
@@ -248,7 +248,7 @@ namespace PlainDesktop
              */
 			else if(fc == tsmiRefreshLayout)
 			{
-				this.oSave.DtIcon.RefreshLayout ^= true;
+				oSave.DtIcon.RefreshLayout ^= true;
 			}
 
 			/*
@@ -256,7 +256,7 @@ namespace PlainDesktop
              */
 			else if(fc == tsmiRefreshSize)
 			{
-				this.oSave.DtIcon.RefreshSize ^= true;
+				oSave.DtIcon.RefreshSize ^= true;
 			}
 
 			/*
@@ -264,7 +264,7 @@ namespace PlainDesktop
              */
 			else if(fc == tsmiRefreshName)
 			{
-				this.oSave.DtIcon.RefreshName ^= true;
+				oSave.DtIcon.RefreshName ^= true;
 			}
 
 			/*
@@ -283,7 +283,7 @@ namespace PlainDesktop
 			{
 				// The argument is true when any one of the three warnings is off, so one click
 				// turns them all on. When all three are already on, the click turns them all off.
-				this.SetDtIconWarn(!this.oSave.DtIcon.WarnLineup || !this.oSave.DtIcon.WarnMultiLine || !this.oSave.DtIcon.WarnOutArea);
+				this.SetDtIconWarn(!oSave.DtIcon.WarnLineup || !oSave.DtIcon.WarnMultiLine || !oSave.DtIcon.WarnOutArea);
 			}
 
 			/*
@@ -299,19 +299,19 @@ namespace PlainDesktop
              */
 			else if(fc == tsmiDtIconName1)
 			{
-				this.oSave.DtIcon.NameLines = 1;
+				oSave.DtIcon.NameLines = 1;
 			}
 			else if(fc == tsmiDtIconName2)
 			{
-				this.oSave.DtIcon.NameLines = 2;
+				oSave.DtIcon.NameLines = 2;
 			}
 			else if(fc == tsmiDtIconName3)
 			{
-				this.oSave.DtIcon.NameLines = 3;
+				oSave.DtIcon.NameLines = 3;
 			}
 			else if(fc == tsmiDtIconName4)
 			{
-				this.oSave.DtIcon.NameLines = 4;
+				oSave.DtIcon.NameLines = 4;
 			}
 
 			/*
@@ -363,9 +363,9 @@ namespace PlainDesktop
 			{
 				BtConfig.TextEdge ^= true;
 				BtTextEdge.Edge = BtConfig.TextEdge ? Library.ButtonA.ETextEdge.Edge : Library.ButtonA.ETextEdge.None;
-				for(int i = 0; i < this.loDtButton.Count; i++)
+				for(int i = 0; i < loDtButton.Count; i++)
 				{
-					this.loDtButton[i].Button.Refresh();
+					loDtButton[i].Button.Refresh();
 				}
 			}
 
@@ -375,11 +375,11 @@ namespace PlainDesktop
 			else if(fc == tsmiBtTextBack)
 			{
 				BtConfig.TextBack ^= true;
-				for(int i = 0; i < this.loDtButton.Count; i++)
+				for(int i = 0; i < loDtButton.Count; i++)
 				{
-					this.loDtButton[i].Button.TextBack = BtConfig.TextBack;
+					loDtButton[i].Button.TextBack = BtConfig.TextBack;
 				}
-				if(this.oSave.DtBtBack == EDtBtBack.Image)
+				if(oSave.DtBtBack == EDtBtBack.Image)
 				{
 					bUpdate = true;
 				}
@@ -447,7 +447,7 @@ namespace PlainDesktop
 			else if(fc == this.tsmiBtTextAlignLeft)
 			{
 				BtConfig.TextAlignLeft ^= true;
-				foreach(DesktopPanel.CDtButton rvButton in this.loDtButton)
+				foreach(DesktopPanel.CDtButton rvButton in loDtButton)
 				{
 					rvButton.Button.TextAlignLeft = BtConfig.TextAlignLeft;
 				}
@@ -458,11 +458,11 @@ namespace PlainDesktop
              */
 			else if(fc == tsmiBtNameResetAll)
 			{
-				foreach(CDtButton rvButton in this.loDtButton)
+				foreach(CDtButton rvButton in loDtButton)
 				{
 					// The |= keeps bUpdate true if any single desktop's name changed. The taskbar
 					// text is reset only in that case.
-					bUpdate |= this.SetDesktopName(rvButton.Desktop, null);
+					bUpdate |= SetDesktopName(rvButton.Desktop, null);
 				}
 				if(bUpdate)
 				{
@@ -475,7 +475,7 @@ namespace PlainDesktop
              */
 			else if(fc == tsmiBtComSize)
 			{
-				this.oSave.BtCommonSize ^= true;
+				oSave.BtCommonSize ^= true;
 				bUpdate = true;
 			}
 
@@ -541,10 +541,10 @@ namespace PlainDesktop
 			else if(fc == this.tsmiInitialize)
 			{
 				cmsPanel.Close();
-				bool bKeepPrev = this.bKeep;
-				this.bKeep = true;
+				bool bKeepPrev = bKeep;
+				bKeep = true;
 				var rDlgRes = Library.MsgBoxA.MBox(this, "すべての設定を初期化して終了します。", Library.MsgBoxA.MBBtns.OKCancel);
-				this.bKeep = bKeepPrev;
+				bKeep = bKeepPrev;
 				if(rDlgRes == System.Windows.Forms.DialogResult.OK)
 				{
 					this.Restart(true, false);
@@ -577,10 +577,10 @@ namespace PlainDesktop
 				}
 				else
 				{
-					bool bKeepPrev = this.bKeep;
-					this.bKeep = true;
+					bool bKeepPrev = bKeep;
+					bKeep = true;
 					Program.ShowAbout(this);
-					this.bKeep = bKeepPrev;
+					bKeep = bKeepPrev;
 				}
 				return;
 			}
@@ -627,7 +627,7 @@ namespace PlainDesktop
 			if(rvButton == System.Windows.Forms.MouseButtons.Middle ||
 					rvButton == System.Windows.Forms.MouseButtons.Left && rvMod == System.Windows.Forms.Keys.Shift)
 			{
-				var rvStgs = this.AutoDesktop.Stgs;
+				var rvStgs = AutoDesktop.Stgs;
 				// With no automatic settings there is nothing to toggle, so the click is ignored.
 				if(rvStgs == null || rvStgs.LsAuto == null || rvStgs.LsAuto.Count == 0)
 				{
@@ -635,7 +635,7 @@ namespace PlainDesktop
 				}
 				// If no automatic switch is on, all of them are turned on. Otherwise all of them
 				// are turned off.
-				this.AutoDesktop.OnOffAll(this.AutoDesktop.AutoCount(true) == 0);
+				AutoDesktop.OnOffAll(AutoDesktop.AutoCount(true) == 0);
 			}
 			else if(rvButton == System.Windows.Forms.MouseButtons.Left && !this.mouseMoving)
 			{
@@ -659,7 +659,7 @@ namespace PlainDesktop
 			// left click adds it without switching.
 			bool bSelect = rvButton == System.Windows.Forms.MouseButtons.Left && rvMod != System.Windows.Forms.Keys.Shift;
 
-			if(this.oSave.DtStgsMode)
+			if(oSave.DtStgsMode)
 			{
 				this.MyDtAddCurrentDesktop(true);
 				if(bSelect)
@@ -669,7 +669,7 @@ namespace PlainDesktop
 				}
 				this.UpdateDesktopPanel();
 				// Even without switching, the taskbar text changes when it shows the total count.
-				if(bSelect || this.oSave.Taskbar == ETaskbar.NumTotal || this.oSave.Taskbar == ETaskbar.TotalName)
+				if(bSelect || oSave.Taskbar == ETaskbar.NumTotal || oSave.Taskbar == ETaskbar.TotalName)
 				{
 					this.SetTaskbarText();
 				}
@@ -700,7 +700,7 @@ namespace PlainDesktop
 			// Holding Ctrl skips every confirmation box below.
 			bool bMsgBox = !(System.Windows.Forms.Control.ModifierKeys == System.Windows.Forms.Keys.Control);
 
-			if(this.oSave.DtStgsMode)
+			if(oSave.DtStgsMode)
 			{
 				bool bUpdate = false;
 				if(rvButton == System.Windows.Forms.MouseButtons.Middle)
@@ -745,7 +745,7 @@ namespace PlainDesktop
 					// removed.
 					for(; i < iCount; i++)
 					{
-						if(this.DesktopNameList(i) == null)
+						if(DesktopNameList(i) == null)
 						{
 							break;
 						}
@@ -760,11 +760,11 @@ namespace PlainDesktop
 					}
 					if(i < iCount)
 					{
-						this.RemoveDesktopNamelessAll();
+						RemoveDesktopNamelessAll();
 					}
 					else
 					{
-						this.RemoveDesktopAll();
+						RemoveDesktopAll();
 					}
 				}
 				else if(rvButton == System.Windows.Forms.MouseButtons.Left)
@@ -777,9 +777,9 @@ namespace PlainDesktop
 					// used in both calls.
 					Program.VDManagerInternal.RemoveDesktopTh(-1);
 				}
-				if(this.TipA.Visible && this.TipA.oOwner == this.BtRemove)
+				if(TipA.Visible && TipA.oOwner == BtRemove)
 				{
-					this.TipA.UpdateView(false);
+					TipA.UpdateView(false);
 				}
 			}
 		}
@@ -796,7 +796,7 @@ namespace PlainDesktop
 			{
 				if(!this.Bounds.Contains(System.Windows.Forms.Cursor.Position))
 				{
-					this.SetNotUse();
+					SetNotUse();
 				}
 			}
 		}
@@ -808,7 +808,7 @@ namespace PlainDesktop
 			// The busy flag for PanelAppear is cleared under the lock before hiding, so a later
 			// appear command is not treated as still running.
 			lock(Program.oBusyLock) {
-				Program.cmdBusy[(int) ECmd.PanelAppear] = false;
+				Program.cmdBusy[(int) ECmd.Panel] = false;
 			}
 			base.Hide();
 		}
@@ -820,11 +820,11 @@ namespace PlainDesktop
 		private void ControlMouseLeave(object sender, System.EventArgs e)
 		{
 			// With MouseOrActive, an active panel stays as it is when the mouse leaves.
-			if(this.oSave.ShowToolbar == EShowTbar.MouseOrActive && this.activated)
+			if(oSave.ShowToolbar == EShowTbar.MouseOrActive && activated)
 			{
 				return;
 			}
-			if(this.oSave.ShowToolbar == EShowTbar.Mouse)
+			if(oSave.ShowToolbar == EShowTbar.Mouse)
 			{
 				this.RequestShowToolbar(false);
 			}
@@ -853,7 +853,7 @@ namespace PlainDesktop
 			/*
              *  ボタンバーなし
             */
-			if(this.oSave.NormalToolbar)
+			if(oSave.NormalToolbar)
 			{
 				// In normal toolbar mode only a left click closes the panel. Every other button is
 				// ignored.
@@ -871,12 +871,12 @@ namespace PlainDesktop
 			{
 				// When the Keep button is not set to control topmost, middle click or Shift plus
 				// left click closes the panel instead.
-				if(!this.oSave.BtKeepTopMost)
+				if(!oSave.BtKeepTopMost)
 				{
 					this.Close();
 					return;
 				}
-				SetTopMost(!this.oSave.TopMost);
+				SetTopMost(!oSave.TopMost);
 			}
 
 			/*
@@ -930,7 +930,7 @@ namespace PlainDesktop
 			// A custom text for the current desktop changes the button labels as well as their
 			// backgrounds, so the whole panel is rebuilt instead of only two buttons being
 			// repainted.
-			if(this.oSave.BtTextCurrent != null)
+			if(oSave.BtTextCurrent != null)
 			{
 				this.UpdateDesktopPanel();
 				return;
@@ -1037,7 +1037,7 @@ namespace PlainDesktop
 			// The index is zero-based, while the caption shows numbers from 1. Index 2 of 5 is
 			// shown as "3" or "3/5".
 			int iNumber = iIndex + 1;
-			string stName = this.DesktopNameList(iIndex);
+			string stName = DesktopNameList(iIndex);
 			int iTotal = oSave.DtStgsMode ? MyDtItem.Dts.Length : Program.DesktopCount;
 
 			// Without a name, each name-based format falls back to its number-only form. Name
@@ -1066,13 +1066,13 @@ namespace PlainDesktop
 					stText = string.Format("{0}/{1}", iNumber, iTotal);
 					break;
 				case ETaskbar.Name:
-					stText = this.RegexUnescapeOne(stName);
+					stText = RegexUnescapeOne(stName);
 					break;
 				case ETaskbar.NameNumber:
-					stText = this.RegexUnescapeOne(string.Format("{0} ({1})", stName, iNumber));
+					stText = RegexUnescapeOne(string.Format("{0} ({1})", stName, iNumber));
 					break;
 				case ETaskbar.NameNumTotal:
-					stText = this.RegexUnescapeOne(string.Format("{0} ({1}/{2})", stName, iNumber, iTotal));
+					stText = RegexUnescapeOne(string.Format("{0} ({1}/{2})", stName, iNumber, iTotal));
 					break;
 
 				case ETaskbar.TotalName:
@@ -1112,7 +1112,7 @@ namespace PlainDesktop
 			bool bMyDt = oSave.DtStgsMode;
 			this.menuOpening = (Library.ButtonA) this.cmsButton.SourceControl;
 			int index = (int) this.menuOpening.Tag;
-			var rItem = this.loDtButton[index].Desktop;
+			var rItem = loDtButton[index].Desktop;
 
 			tstbBtName.Text = rItem.Name;
 
@@ -1133,7 +1133,7 @@ namespace PlainDesktop
 				tsmiBtOpenImageDir.Tag = rvImage.File;
 			}
 			TipA.SetTooltip(tsmiBtOpenImageDir, bPath ? stMenuTip : null);
-			tsmiBtNameReset.Enabled = this.DesktopNameList(index) != null;
+			tsmiBtNameReset.Enabled = DesktopNameList(index) != null;
 
 			tsmiBtSimple.Enabled = bCurrent;
 
@@ -1185,7 +1185,7 @@ namespace PlainDesktop
 			{
 				fcItem.Visible = bCurrent;
 			}
-			tsmiIconMove.Visible = this.oSave.DtIcon.ShowMenuMove && bCurrent;
+			tsmiIconMove.Visible = oSave.DtIcon.ShowMenuMove && bCurrent;
 			if(bCurrent)
 			{
 				// The arranging items need at least two visible icons.

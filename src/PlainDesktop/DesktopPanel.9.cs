@@ -4,11 +4,9 @@ using System.IO;
 using System.Windows.Forms;
 using VirtualDesktop;
 using Library;
+using Util = Library.Util;
 
 namespace PlainDesktop {
-using static Library.DImport;
-using static Library.WINDOWMESSAGE;
-using static Library.VOID;
 ////////////////////////////////////////////////////////////////////////////////////////////////////
 
 internal partial class DesktopPanel : Form {
@@ -710,7 +708,7 @@ internal partial class DesktopPanel : Form {
     }
     #endregion 変更通知
 
-    internal static object? CurrentDesktopView(bool bFull, bool bDirect = false) {
+    internal static object? CurrentDesktopView(bool bFull = false, bool bDirect = false) {
         string? file, style, tile;
         int j = Program.OsVersion;
         bool w10 = j >= 100 || j <= 600;

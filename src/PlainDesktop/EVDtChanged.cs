@@ -17,5 +17,7 @@ namespace PlainDesktop
 		/// it.
 		/// </summary>
 		Multiple = 8,
+		Changed = Current,
+		Switch = Current,
 	}
 }

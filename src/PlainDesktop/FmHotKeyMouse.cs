@@ -309,6 +309,91 @@ private void TbParamTextChanged(object sender, EventArgs e)
 }
 
 /// <summary>
+/// 「OK」ボタンクリック。
+/// </summary>
+private void BtOkClick(object sender, EventArgs e)
+{
+  var items = LvHkMs.Items;
+  int count = items.Count;
+  var cmds = new CCommand[count];
+  string er = null;
+  ListViewItem lviEr = null;
+  DateTime dtNow = DateTime.Now;
+  foreach (ListViewItem l in items) l.BackColor = LvHkMs.BackColor;
+  for (int i = 0; i < count && er == null; i++) {
+    ListViewItem lvi = items[i];
+    CCommand org = (CCommand)lvi.Tag;
+    CCommand c = org is CHotKey oh ? oh.Clone() : org is CMouse om ? om.Clone() : null;
+    //キー／マウス未設定はキー無し（Keys.KeyCode）のホットキーとし、オフでだけ残せる。
+    if (c == null) org.CopyTo(c = new CHotKey() { Key = Keys.KeyCode });
+    if (lvi.Checked && c is CHotKey nk && nk.Key == Keys.KeyCode) {
+      er = "キー、またはマウスが設定されていません。";
+      lviEr = lvi;
+      break;
+    }
+    c.On   = lvi.Checked;
+    c.Save = LvHkMsSub(i, ChSave).Text == csSave;
+    // The command is read again only when its sign or parameter text differs from the stored one.
+    string cmdl = LvHkMsSub(i, ChCmdLine).Text;
+    string para = LvHkMsSub(i, ChParam).Text;
+    if (!String.IsNullOrEmpty(cmdl) &&
+        (String.Compare(cmdl, CmdString(org), true) != 0 ||
+         String.Compare(para ?? "", org.ParaString(null) ?? "", true) != 0)) {
+      Program.ErMsg = null;
+      ECmd ecmd = Program.ReadCommand((cmdl + " " + para).Split(new char[] { ' ' },
+          StringSplitOptions.RemoveEmptyEntries), 0, c is CHotKey, out object op);
+      if (ecmd == ECmd.Error || ecmd == ECmd.Stay || ecmd == ECmd.None) {
+        er = Program.ErMsg ?? LvHkMsSub(i, ChKeyMouse).Text + " の実行内容が正しくありません。値: " + cmdl + " " + para;
+        Program.ErMsg = null;
+        lviEr = lvi;
+        break;
+      }
+      c.Cmd   = ecmd;
+      c.Param = op;
+    }
+    //保存済みの項目から変わっていれば更新日時。
+    CCommand saved = (CCommand)loHotKey.Find(h => h.Entry == c.Entry) ?? loMouse.Find(m => m.Entry == c.Entry);
+    if (saved != null && !CCommand.Same(c, saved)) c.Modify = dtNow;
+    cmds[i] = c;
+  }
+
+  //オンの項目の重複。
+  for (int i = 0; i < count && er == null; i++) {
+    CCommand a = cmds[i];
+    if (!a.On) continue;
+    for (int j = i + 1; j < count; j++) {
+      CCommand b = cmds[j];
+      if (!b.On) continue;
+      if (a is CHotKey ha && b is CHotKey hb && CHotKey.SameKey(ha, hb))
+        er = "ホットキーの指定でキーが重複しています。値: " + Program.HotkeyString(ha);
+      else if (a is CMouse ma && b is CMouse mb && CMouse.Overlap(ma, mb))
+        er = "マウス位置が重複しています。値: " + ma.Arg + " と " + mb.Arg;
+      else continue;
+      items[i].BackColor = Stgs.Error;
+      lviEr = items[j];
+      break;
+    }
+  }
+
+  if (er != null) {
+    lviEr.BackColor = Stgs.Error;
+    SelectAndVisibleLvi(lviEr);
+    MsgBoxA.MBox(this, er);
+    return;
+  }
+
+  //一覧の順に設定へ格納。
+  loHotKey.Clear();
+  loMouse.Clear();
+  foreach (CCommand c in cmds) {
+    if (c is CHotKey h) loHotKey.Add(h);
+    else loMouse.Add((CMouse)c);
+  }
+  // Registering the stored set again and closing is what Cancel does.
+  BtCancelClick(sender, e);
+}
+
+/// <summary>
 /// 「ｷｬﾝｾﾙ」ボタンクリック。
 /// </summary>
 private void BtCancelClick(object sender, EventArgs e)
@@ -426,6 +511,20 @@ private void CmsItemClicked(object sender, ToolStripItemClickedEventArgs e)
     ShowHelp();
     return;
   }
+}
+
+/// <summary>
+/// 大小文字メニューの項目クリック。
+/// </summary>
+private void TsmiULDropDownItemClicked(object sender, ToolStripItemClickedEventArgs e)
+{
+  var tsmi = (ToolStripMenuItem)sender;
+  // items[0..2] are None, Upper, Lower, matching null, true and false (SetTsmiUL).
+  int i = tsmi.DropDownItems.IndexOf(e.ClickedItem);
+  bool? ul = i == 0 ? null : i == 1;
+  if (tsmi == TsmiULKeyMouse) Stgs.ULKeyMouse = ul;
+  else Stgs.ULParameter = ul;
+  SetTsmiUL();
 }
 
 /// <summary>
@@ -595,7 +694,7 @@ private void BtRemoveClick(object sender, EventArgs e)
     var mbd = new MsgBoxA.MBData() {Owner = this, Msg = msg,
         Btns  = cntAll == 0 ?
                 MsgBoxA.MBBtns.Ok | MsgBoxA.MBBtns.Cancel :
-                MsgBoxA.MBBtns.Yes | MsgBoxA.MBBtns.Cancel,
+                MsgBoxA.MBBtns.Ok | MsgBoxA.MBBtns.Yes | MsgBoxA.MBBtns.Cancel,
         BtnsS = cntAll == 0 ? null :
                 new string[] { "全項目", "全オフ項目", "キャンセル" } 
     };

@@ -281,7 +281,7 @@ namespace PlainDesktop
                 Close();
             }
             else
-                Stay.MBox(this, $"指定に誤りがあります。［OK］できません。\r\n\r\n{LaStatus.Text}");
+                MsgBoxA.MBox(this, $"指定に誤りがあります。［OK］できません。\r\n\r\n{LaStatus.Text}");
         }
         private void BtCancelClick(object sender, EventArgs e)
         {

@@ -14,7 +14,9 @@ using System.Threading;
 using System.Windows.Forms;
 using VirtualDesktop;
 using Library;
+using Util = Library.Util;
 using PlainDesktop.Properties;
+using static PlainDesktop.DesktopPanel;
 
 namespace PlainDesktop
 {
@@ -139,7 +141,7 @@ namespace PlainDesktop
         internal static ImageDialog imageDialog;
         static ColorDialogWithTitle colorDialog = null;
         static dynamic Shell32Shell = null;
-        static readonly Type typeShell = Type.GetTypeFromProgID("Shell.Application");
+        static Type typeShell => Type.GetTypeFromProgID("Shell.Application");
         internal static dynamic ShellDtFolder = null;
         static RichTextBoxDialog rtbDialogStay = null;
         internal static AutoDesktop AutoDt = null;
@@ -644,7 +646,7 @@ namespace PlainDesktop
         }
 
         internal static string Win32ErrorMsg
-        { get { return NativeMethods.sError(Marshal.GetLastWin32Error()); } }
+        { get { return Util.sWin32Error(Marshal.GetLastWin32Error()); } }
 
         /// <summary>
         /// Setting this also passes the flag on to VirtualDtManager and CDt, so all three stay in
@@ -811,7 +813,7 @@ namespace PlainDesktop
         /// Allows only one run at a time for each command except Panel. A repeat request for a busy
         /// dialog command brings the open dialog to the front and counts as success.
         /// </summary>
-        internal static bool DoCommand(ECmd cmd, object para)
+        internal static bool DoCommand(ECmd cmd, object para = null)
         {
             lock (oBusyLock)
             { 
@@ -1432,7 +1434,7 @@ namespace PlainDesktop
         /// other kind. exceptSys stops after pass 0, so only names of system colours are returned.
         /// Desktop is skipped so the colour being set is not named after itself.
         /// </summary>
-        internal static string ColorName(int argb, bool exceptSys)
+        internal static string ColorName(int argb, bool exceptSys = false)
         {
             string s = null;
             for (int j = 0; j < 2; j++)
@@ -1749,7 +1751,7 @@ namespace PlainDesktop
                 if (!NativeMethods.DestroyIcon(handle) && develop)
                 { int i = Marshal.GetLastWin32Error();
                         MsgBoxA.MBox(string.Format("ReleaseResorce(): DestroyIcon() failed. Code {0}\r\n{1}",
-                            i, NativeMethods.sError(i))); }
+                            i, Util.sWin32Error(i))); }
             }
             if (DtIcon != null) { DtIcon.Dispose();
                 if (DtPanel != null) { DtPanel.EndAvertAnimation();
@@ -1906,7 +1908,7 @@ namespace PlainDesktop
             if (chg == EVDtChanged.Created || chg == EVDtChanged.Destroyed || chg == EVDtChanged.Moved || detect)
             {
                 DesktopGuids = VDManagerInternal.GetGuids();
-                GetDesktopNames();
+                if (VirtualDtManager.SetName != null) GetDesktopNames();
             }
             if (dtA != null)
                 guidDtA = VirtualDesktop.VirtualDtManager.GetID(dtA);
@@ -2580,7 +2582,7 @@ namespace PlainDesktop
             void ReleaseIcon(Icon icon, IntPtr handle)
             { icon.Dispose(); if (handle != IntPtr.Zero && !NativeMethods.DestroyIcon(handle) && develop)
                 { int i = Marshal.GetLastWin32Error(); MsgBoxA.MBox(string.Format(
-                        "SetAppIcon(): DestroyIcon() failed. Code {0}\r\n{1}", i, NativeMethods.sError(i))); } }
+                        "SetAppIcon(): DestroyIcon() failed. Code {0}\r\n{1}", i, Util.sWin32Error(i))); } }
             EIconNum icNum = oSave.IconNum;
             Bitmap iBmpOld = IconBmp, iBmpOld32 = IconBmp32; Image imgOld = DtPanel?.pbIcon.Image;
             Icon icOld = Icon, icOldNum = IconNum; IntPtr hOld = hIcon, hOldNum = hIconNum;

@@ -8,7 +8,7 @@ using System.Media;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
 using Library;
-using Library.DesktopIcon;
+using static Library.DesktopIcon;
 namespace PlainDesktop {
 	internal partial class Stay : Form {
 		/// <summary>

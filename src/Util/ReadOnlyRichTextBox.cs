@@ -3,9 +3,7 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 
-using Util;
-
-namespace Util
+namespace Library
 {
 	/// <summary>
 	/// A RichTextBox that always stays read-only and out of the tab order, and hides its caret

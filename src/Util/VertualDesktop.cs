@@ -5,8 +5,9 @@ using System.Collections.Generic;
 using Library;
 using static Library.SendKey;
 
-namespace Util
+namespace Library
 {
+	static partial class Util {
 	/// <summary>
 	/// Drives desktops by injecting the Win+Ctrl shortcuts as synthetic keystrokes. Each method
 	/// returns false when SendInput injects fewer events than were queued.
@@ -81,4 +82,5 @@ namespace Util
 			return true;
 		}
 	}
+}
 }

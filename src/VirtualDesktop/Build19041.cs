@@ -1,5 +1,4 @@
 using System;
-using VirtualDesktop.Library;
 using System.Linq;
 using System.Runtime.InteropServices;
 
