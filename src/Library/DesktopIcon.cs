@@ -240,7 +240,7 @@ namespace Library {
         }
 
         internal void GetPosition(int index, out int x, out int y) {
-            NativeMethods.RECT iRect = GetRect(index, ECode.LVIR_BOUNDS);
+            NativeMethods.RECT iRect = GetRect(index, ECode.LVIR_ICON);
             x = iRect.Left;
             y = iRect.Top;
         }//func.GetPosition

@@ -13,10 +13,10 @@ namespace Library {
 		/// <summary>
 		/// WM_HOTKEY を受けるウインドウ。
 		/// </summary>
-		class Window : NativeWindow {
+		class Window : Control {
 			internal event EventHandler<KeyPressedEventArgs> KeyPressed;
 			internal Window() {
-				CreateHandle(new CreateParams());
+				CreateHandle();
 			}
 			protected override void WndProc(ref Message m) {
 				base.WndProc(ref m);
@@ -48,7 +48,7 @@ namespace Library {
 		public void Dispose() {
 			for (int i = 0; i < count; i++) NativeMethods.UnregisterHotKey(window.Handle, i);
 			count = 0;
-			window.DestroyHandle();
+			window.Dispose();
 		}
 
 		static class NativeMethods {

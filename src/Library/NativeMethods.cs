@@ -397,6 +397,9 @@ namespace Library {
 		[DllImport("user32.dll", SetLastError = true)]
 		internal static extern bool SetSysColors(int cElements, int[] elements, int[] rgbValues);
 
+		[DllImport("user32.dll")]
+		internal static extern int GetSysColor(int nIndex);
+
 		[DllImport("user32.dll", SetLastError = true)]
 		internal static extern bool PrintWindow(IntPtr hWnd, IntPtr hdcBlt, uint flags);
 

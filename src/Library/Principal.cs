@@ -21,11 +21,13 @@ namespace Library {
 		/// 自プロセスのトークンの昇格の種類。取得できなければ TokenElevationTypeDefault。
 		/// </summary>
 		internal static NativeMethods.TOKEN_ELEVATION_TYPE GetTokenElevationType() {
-			using (WindowsIdentity id = WindowsIdentity.GetCurrent()) {
-				if (!GetTokenInformation(id.Token, TokenElevationType, out int type, sizeof(int), out _))
+			if (!OpenProcessToken(NativeMethods.GetCurrentProcess(), TOKEN_QUERY, out IntPtr hToken))
+				return NativeMethods.TOKEN_ELEVATION_TYPE.TokenElevationTypeDefault;
+			try {
+				if (!GetTokenInformation(hToken, TokenElevationType, out int type, sizeof(int), out _))
 					return NativeMethods.TOKEN_ELEVATION_TYPE.TokenElevationTypeDefault;
 				return (NativeMethods.TOKEN_ELEVATION_TYPE)type;
-			}
+			} finally { CloseHandle(hToken); }
 		}
 
 		/// <summary>

@@ -1163,11 +1163,11 @@ namespace Library {
 				if (oThread.IsAlive) CloseRegKey();
 			}
  			private void Start() {
-				IntPtr hRegKey = ((SafeHandle)typeof(RegistryKey).GetField("hkey",
-						BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oRegKey)).DangerousGetHandle();
-						//	直接プラットフォーム キー ハンドルを使うと、
-						//	アプリケーションドメインの連結が切れる可能性が出るが回避する方法がない。
 				try {
+					IntPtr hRegKey = ((SafeHandle)typeof(RegistryKey).GetField("hkey",
+							BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oRegKey)).DangerousGetHandle();
+							//	直接プラットフォーム キー ハンドルを使うと、
+							//	アプリケーションドメインの連結が切れる可能性が出るが回避する方法がない。
 					while (true) {
 						int err = NativeMethods.RegNotifyChangeKeyValue(
 								hRegKey, true, eFilter_, IntPtr.Zero, false);

@@ -45,7 +45,7 @@ namespace PlainDesktop {
                     msg = "アクティブなウインドウがありません。"; return false;
                 }
             }
-            if (hWnd == Program.DtPanel.Handle) { msg = "パネルを操作してはいけません。"; return false; }
+            if (Program.DtPanel != null && hWnd == Program.DtPanel.Handle) { msg = "パネルを操作してはいけません。"; return false; }
             if (!Program.AskIfOwner(hWnd, out IntPtr hWnd1, out msg)) return msg == null;
             if (hWnd1 != IntPtr.Zero) hWnd = hWnd1;
 

@@ -496,7 +496,8 @@ namespace PlainDesktop {
 			lock (Program.oBusyLock) {
 				Program.cmdBusy[6] = false;
 			}
-			if (e.CloseReason == CloseReason.UserClosing) {
+			// 隠した後（OK、キャンセル）は閉じる。Mono は DialogResult による閉じる時も UserClosing。
+			if (e.CloseReason == CloseReason.UserClosing && Visible) {
 				Hide();
 				e.Cancel = true;
 			}

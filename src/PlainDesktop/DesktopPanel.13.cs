@@ -713,7 +713,7 @@ partial class DesktopPanel: Form
 
 	bool OpenFileDir(string file)
 	{
-		string expl = Path.Combine(Path.GetDirectoryName(Environment.SystemDirectory),
+		string expl = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows),
 			"explorer.exe");
 		// The /select switch opens Explorer with the file highlighted. The path is quoted so that
 		// spaces survive.

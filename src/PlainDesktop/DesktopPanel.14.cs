@@ -737,7 +737,7 @@ namespace PlainDesktop
             //   このとき、そのイベントを起こす原因になったデスクトップ(設定)も存在している
             //   このため、ここで一つ前を取得してはならない
 
-            var ct = loDesktop != null ? loDesktop[Program.CurrentDesktopIndex].View : CurrentDesktopView();
+            var ct = loDesktop != null && Program.CurrentDesktopIndex < loDesktop.Count ? loDesktop[Program.CurrentDesktopIndex].View : CurrentDesktopView();
             // A solid-colour background gives the key directly; otherwise the desktop is captured
             // and the colour under the panel is sampled.
             if (ct is CColor colorv)

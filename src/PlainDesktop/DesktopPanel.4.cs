@@ -160,10 +160,6 @@ namespace PlainDesktop
         }
         void SetMenuKeyCommand()
         {
-            GetStateKeyCmd(out bool enabled, out bool both, out bool def);
-            // ● marks the current state. It marks "default" when the state is the default, or
-            // "mixed" when it is mixed but not the default.
-            tsmiKeyCmdAll.Text = "全設定/全非設定/" + (def ? "●" : null) + "既定/" + (!def & both ? "●" : null) + "混在 (&A)";
             var dIC = tsmiKeyCmd.DropDownItems;
             // The item array and its menu entries are built on the first call only. Later calls
             // just refresh the text and state.
@@ -197,6 +193,10 @@ namespace PlainDesktop
                 // indices keep matching EKeyCmd.
                 tsmi.Visible = IsKeyCmdFeature((EKeyCmd)i);
             }
+            GetStateKeyCmd(out bool enabled, out bool both, out bool def);
+            // ● marks the current state. It marks "default" when the state is the default, or
+            // "mixed" when it is mixed but not the default.
+            tsmiKeyCmdAll.Text = "全設定/全非設定/" + (def ? "●" : null) + "既定/" + (!def & both ? "●" : null) + "混在 (&A)";
             if (IsInitialize)
                 dIC.AddRange(tsmiKeyCmds);
         }

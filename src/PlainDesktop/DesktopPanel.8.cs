@@ -341,7 +341,7 @@ namespace PlainDesktop
 			{
 				// Only a desktop that still exists in the system is renamed in Windows; otherwise
 				// just the stored name changes.
-				int index = Array.FindIndex(Program.DesktopGuids, g => g == dt.Guid);
+				int index = Program.DesktopGuids == null ? -1 : Array.FindIndex(Program.DesktopGuids, g => g == dt.Guid);
 				if (index >= 0)
 				{
 					SetVirtualDtName(index, name, out string sErrorMsg);

@@ -615,7 +615,7 @@ internal partial class DesktopPanel : Form {
             // this method began. A stored view would otherwise go to the wrong desktop.
             if(IsSameView(viewCur, dtView) 
                 || dtCur != null && !oSave.DtStgsMode && guidCur != Program.CurrentDesktopGuid 
-                || guidCur != VirtualDtManager.GetID(VirtualDtManager.GetCurrentDesktop())) {
+                || Program.CanVDManager && guidCur != VirtualDtManager.GetID(VirtualDtManager.GetCurrentDesktop())) {
                 return;
             }
             if(oSave.SetViewAuto) {
@@ -679,7 +679,7 @@ internal partial class DesktopPanel : Form {
         for(i = 0; i < nName; i++) {
             Util.RegWatcher rw = regWatcher[i];
             if(start) {
-                rw.StartWatchReg(Path.Combine("HKEY_CURRENT_USER", subWatchKey), saName[i], OnRegChanged);
+                rw.StartWatchReg(@"HKEY_CURRENT_USER\" + subWatchKey, saName[i], OnRegChanged);
             } else {
                 rw.StopWatchReg();
             }

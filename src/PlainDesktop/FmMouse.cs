@@ -93,6 +93,7 @@ namespace PlainDesktop
             // Parsing relies on ms having passed ReadArgMouse: the first two characters ("M+") are
             // dropped and each token is compared in its normalized form, e.g. "l" or "left".
             List<string> ls = Program.NormalizeString(ms).Substring(2).Split(',').ToList();
+            if (ls.Count == 1) ls.Add("o"); // 位置だけの指定 (M+Left) は Once
 
             //位置
             var st = ls[0];

@@ -645,6 +645,11 @@ namespace PlainDesktop
             }
         }
 
+        /// <summary>
+        /// デスクトップの色（COLOR_DESKTOP）。SystemColors.Desktop と同じく、その時の値を読む。
+        /// </summary>
+        internal static Color DesktopColor => ColorTranslator.FromWin32(NativeMethods.GetSysColor(COLOR_DESKTOP));
+
         internal static string Win32ErrorMsg
         { get { return Util.sWin32Error(Marshal.GetLastWin32Error()); } }
 
@@ -858,7 +863,7 @@ namespace PlainDesktop
                 // Panel stays busy here; the panel itself is responsible for clearing its flag.
                 case ECmd.Panel: keepBusy = true; return DesktopPanel.DoCommandPanel((CPanelParameter)para);
                 case ECmd.InputColor: case ECmd.SelectColor: // 設定背景
-                    cl = SystemColors.Desktop;
+                    cl = DesktopColor;
                     sTitle = "デスクトップ背景色";
                     if (cmd == ECmd.InputColor) ret = InputColor(DtPanel, ref cl, sTitle);
                     else ret = SelectColor(DtPanel, ref cl, sTitle, true);
@@ -878,7 +883,7 @@ namespace PlainDesktop
                     return true;
                 case ECmd.Icon: // アイコンの表示・非表示
                     var cp = (CIconParameter)para;
-                    if (cp.SimpleColor) SetSimpleColor(Color.FromKnownColor(KnownColor.Desktop), true, true);
+                    if (cp.SimpleColor) SetSimpleColor(DesktopColor, true, true);
                     return ShowHideIcon(cp.Icon) != DesktopIcon.EIcon.Error;
                 case ECmd.MoveIcon:
                     if (DtPanel == null)
@@ -899,7 +904,7 @@ namespace PlainDesktop
                     clAdjust = null; if (para != null) { if (para is Color?) cl = (Color?)para; else if (para is CColorAdjust) clAdjust = (CColorAdjust)para; }
                     // With no colour given, the current system desktop colour is used, so a
                     // relative adjustment such as +hue is applied to the current colour.
-                    Color clSimple = (Color)(cl == null ? SystemColors.Desktop : cl), clDts = clAdjust == null ? clSimple : CColorAdjust.AjustColor(clSimple, clAdjust);
+                    Color clSimple = (Color)(cl == null ? DesktopColor : cl), clDts = clAdjust == null ? clSimple : CColorAdjust.AjustColor(clSimple, clAdjust);
                     return SetSimpleColor(clDts, true, true);
                 case ECmd.KeyCode:
                     // By-ref access to the static instance, so a constructor that assigns
@@ -2398,7 +2403,7 @@ namespace PlainDesktop
             cd.TopMostShow = true;
             cd.ShowInTaskBar = true;
             // カスタム色追加
-            int count = paletteW10.Length; 
+            int count = Math.Min(paletteW10.Length, 16); // CustomColors は 16 色まで
             int[] aColorNum = new Int32[count];
             // The palette values are ARGB but CustomColors expects plain RGB, so the alpha byte is
             // removed.

@@ -556,8 +556,8 @@ namespace PlainDesktop {
 				oSave.loHotKey[erIndex].On = false;
 				MsgBoxA.MBox(erMes + "\r\n\r\nこのホットキーをオフにしました。");
 			}
-			// The mouse hook is rebuilt only when it was active.
-			if(mouseHook != null) { DisposeMouseHook(); SetMouseHook(); }
+			// The mouse hook is rebuilt too, as DisableMouse was cleared above.
+			DisposeMouseHook(); SetMouseHook();
 		}
 		internal static bool SwitchHotkey(bool enable) {
 			// Returns false when nothing is enabled, so callers make no change.

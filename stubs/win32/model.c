@@ -15,6 +15,7 @@
 #include <stdlib.h>
 #include <string.h>
 #include <strings.h>
+#include <sys/stat.h>
 #include <sys/wait.h>
 #include <unistd.h>
 
@@ -172,12 +173,17 @@ static Win *add_win(const char *cls, const char *title, int prog, HANDLE parent)
 	return w;
 }
 
+static void desktop_path(char *path, size_t n)
+{
+	const char *env = getenv("STUB_WIN32_DESKTOP");
+	if (env && *env) snprintf(path, n, "%s", env);
+	else snprintf(path, n, "%s/desktop.txt", libdir());
+}
+
 static void load(void)
 {
 	char path[600];
-	const char *env = getenv("STUB_WIN32_DESKTOP");
-	if (env && *env) snprintf(path, sizeof path, "%s", env);
-	else snprintf(path, sizeof path, "%s/desktop.txt", libdir());
+	desktop_path(path, sizeof path);
 	M.w = 1280; M.h = 800; M.iconsize = 48; M.fglock = 200000; M.animation = 1;
 	M.colour = 0x00000000;
 	int lvopt_auto = 0, lvopt_small = 0, lvopt_hidden = 0;
@@ -272,9 +278,112 @@ static void load(void)
 		if ((w->style & WS_VISIBLE) && !(w->style & WS_MINIMIZE) && !(w->exstyle & WS_EX_TOOLWINDOW)) { M.fg = w->h; break; }
 	}
 	start_programs();
+	shell_start();
 }
 
 void model(void) { pthread_once(&once, load); }
+
+/* ---- the user's registry: Windows always has HKCU\Control Panel\Colors (Background) and
+   HKCU\Control Panel\Desktop (WallPaper, WallpaperStyle, TileWallpaper); Windows 6.x also has
+   HKCU\Software\Microsoft\Internet Explorer\Desktop\General (WallpaperSource, WallpaperStyle,
+   TileWallpaper), which the program uses for the OS versions from 6.1 below 10, as Mono reports
+   the Linux kernel's. Mono keeps HKCU in files, $HOME/.mono/registry/CurrentUser/<key path in
+   lower case>/values.xml; a key missing there is written when this library is loaded, before
+   Mono starts, from the desktop file's colour and wallpaper. ---- */
+static void xml_text(FILE *f, const char *s)
+{
+	for (; *s; s++)
+		if (*s == '&') fputs("&amp;", f);
+		else if (*s == '<') fputs("&lt;", f);
+		else if (*s == '>') fputs("&gt;", f);
+		else fputc(*s, f);
+}
+
+/* The path of a key's file; its folders are made. */
+static int reg_path(const char *key, char *path, size_t n)
+{
+	const char *home = getenv("HOME");
+	if (!home || !*home) return 0;
+	int l = snprintf(path, n, "%s/.mono/registry/CurrentUser/%s/values.xml", home, key);
+	if (l <= 0 || (size_t)l >= n) return 0;
+	for (char *p = path + strlen(home) + 1; (p = strchr(p, '/')); *p++ = '/') {
+		*p = 0;
+		mkdir(path, 0700);
+	}
+	return 1;
+}
+
+static void reg_value(FILE *f, const char *name, const char *value)
+{
+	fprintf(f, "<value name=\"%s\"\ntype=\"string\">", name);
+	xml_text(f, value);
+	fputs("</value>\n", f);
+}
+
+static void reg_key(const char *key, const char *const *names, const char *const *values, int n)
+{
+	char path[1024];
+	struct stat st;
+	if (!reg_path(key, path, sizeof path) || !stat(path, &st)) return;
+	FILE *f = fopen(path, "w");
+	if (!f) { say("win32 stand-in: cannot write %s: the registry key is missing", path); return; }
+	fputs("<values>\n", f);
+	for (int i = 0; i < n; i++) reg_value(f, names[i], values[i]);
+	fputs("</values>\n", f);
+	fclose(f);
+}
+
+/* Sets one string value of a key, keeping its other values: SystemParametersInfo with
+   SPIF_UPDATEINIFILE writes the wallpaper to the user's profile, as Windows does. Mono reads the
+   file again when the program next opens the key. */
+void reg_set(const char *key, const char *name, const char *value)
+{
+	char path[1024], old[16384] = "";
+	if (!reg_path(key, path, sizeof path)) return;
+	FILE *f = fopen(path, "r");
+	if (f) { old[fread(old, 1, sizeof old - 1, f)] = 0; fclose(f); }
+	if (!(f = fopen(path, "w"))) { say("win32 stand-in: cannot write %s: %s is not kept", path, name); return; }
+	fputs("<values>\n", f);
+	for (char *e = strstr(old, "<value "), *end; e; e = strstr(end, "<value ")) {
+		char *gt = strchr(e, '>');
+		if (!gt) break;
+		end = gt[-1] == '/' ? gt + 1 : strstr(gt, "</value>");
+		if (!end) break;
+		if (end[0] == '<') end += 8;
+		char *nm = strstr(e, "name=\"");
+		size_t k = strlen(name);
+		if (!(nm && nm < gt && !strncasecmp(nm + 6, name, k) && nm[6 + k] == '"')) fprintf(f, "%.*s\n", (int)(end - e), e);
+	}
+	reg_value(f, name, value);
+	fputs("</values>\n", f);
+	fclose(f);
+}
+
+__attribute__((constructor)) static void seed_registry(void)
+{
+	char path[600], line[1024], bg[40] = "0 0 0", wp[512] = "", style[16] = "0", tile[16] = "0";
+	desktop_path(path, sizeof path);
+	FILE *f = fopen(path, "r");
+	while (f && fgets(line, sizeof line, f)) {
+		char *s = line, *k = token(&s), *t[3];
+		int n = 0;
+		if (!k) continue;
+		while (n < 3 && (t[n] = token(&s))) n++;
+		if (!strcmp(k, "colour") && n >= 3) snprintf(bg, sizeof bg, "%d %d %d", atoi(t[0]), atoi(t[1]), atoi(t[2]));
+		else if (!strcmp(k, "wallpaper") && n >= 1) {
+			snprintf(wp, sizeof wp, "%s", t[0]);
+			if (n >= 2) snprintf(style, sizeof style, "%d", atoi(t[1]));
+			if (n >= 3) snprintf(tile, sizeof tile, "%d", atoi(t[2]));
+		}
+	}
+	if (f) fclose(f);
+	const char *cn[] = { "Background" }, *cv[] = { bg };
+	const char *dn[] = { "WallPaper", "WallpaperStyle", "TileWallpaper" }, *dv[] = { wp, style, tile };
+	reg_key("control panel/colors", cn, cv, 1);
+	reg_key("control panel/desktop", dn, dv, 3);
+	const char *gn[] = { "WallpaperSource", "WallpaperStyle", "TileWallpaper" };
+	reg_key("software/microsoft/internet explorer/desktop/general", gn, dv, 3);
+}
 
 /* ---- lookups ---- */
 static Win *find(HANDLE h)

@@ -9,7 +9,10 @@
 #include <stdio.h>
 #include <string.h>
 #include <strings.h>
+#include <stdlib.h>
+#include <sys/socket.h>
 #include <sys/stat.h>
+#include <sys/un.h>
 #include <unistd.h>
 #include <wctype.h>
 
@@ -94,6 +97,51 @@ API uintptr_t SHGetFileInfoW(const WCHAR *path, DWORD attrs, SHFILEINFOW *fi, DW
 		u8to16(t, fi->szTypeName, 80);
 	}
 	RET(1);
+}
+
+/* ---- shell32: the shell's names "shell:::{CLSID}". Windows' Process.Start (ShellExecute) has
+   them opened by the shell; Mono's looks such a name up on PATH as a program. The folder shell/
+   (made by the Makefile, put first on PATH when this library loads) holds a program under each
+   name the stand-in answers: it sends its name to the program that started it, to the socket
+   "win32-shell.<pid>" (abstract, gone with the process), which a thread of this library reads
+   and acts on. ---- */
+static int shell_socket = -1;
+
+static void *shell_loop(void *arg)
+{
+	(void)arg;
+	char name[256];
+	ssize_t n;
+	while ((n = recv(shell_socket, name, sizeof name - 1, 0)) >= 0) {
+		name[n] = 0;
+		if (!strcasecmp(name, "shell:::{3080F90D-D7AD-11D9-BD98-0000947B0257}")) show_desktop(name);	/* Show desktop */
+		else if (!strcasecmp(name, "shell:::{3080F90E-D7AD-11D9-BD98-0000947B0257}")) say("%s: task view shown", name);
+		else say("%s: not part of the stand-in", name);
+	}
+	return NULL;
+}
+
+void shell_start(void)
+{
+	pthread_t t;
+	struct sockaddr_un a = { .sun_family = AF_UNIX };
+	int n = snprintf(a.sun_path + 1, sizeof a.sun_path - 1, "win32-shell.%d", (int)getpid());
+	shell_socket = socket(AF_UNIX, SOCK_DGRAM | SOCK_CLOEXEC, 0);
+	if (shell_socket < 0 || bind(shell_socket, (struct sockaddr *)&a, sizeof a.sun_family + 1 + n)
+	    || pthread_create(&t, NULL, shell_loop, NULL)) {
+		say("win32 stand-in: cannot receive the shell's names: they do nothing");
+		return;
+	}
+	pthread_detach(t);
+}
+
+__attribute__((constructor)) static void shell_path(void)
+{
+	const char *p = getenv("PATH");
+	char *v;
+	if (asprintf(&v, "%s/shell%s%s", libdir(), p && *p ? ":" : "", p ? p : "") < 0) return;
+	setenv("PATH", v, 1);
+	free(v);
 }
 
 /* ---- shlwapi ---- */

@@ -637,7 +637,6 @@ typedef struct { uint32_t cbSize; int32_t iMinAnimate; } ANIMATIONINFO;
 
 API BOOL SystemParametersInfoW(uint32_t action, uint32_t ui, void *pv, uint32_t winini)
 {
-	(void)winini;
 	model();
 	lock();
 	BOOL r = 1;
@@ -652,6 +651,7 @@ API BOOL SystemParametersInfoW(uint32_t action, uint32_t ui, void *pv, uint32_t 
 		if (pv) u16to8(pv, p, sizeof p);
 		if (p[0] && stat(p, &st)) { unlock(); FAIL(ERROR_FILE_NOT_FOUND, 0); }
 		snprintf(M.wallpaper, sizeof M.wallpaper, "%s", p);
+		if (winini & 1) reg_set("control panel/desktop", "WallPaper", p);	/* SPIF_UPDATEINIFILE */
 		say("SystemParametersInfo SPI_SETDESKWALLPAPER %s", p[0] ? p : "(none)");
 		wallpaper_changed();
 		break;
@@ -700,6 +700,15 @@ API BOOL SetSysColors(int n, const int32_t *el, const int32_t *rgb)
 	if (n > 0) wallpaper_changed();
 	unlock();
 	RET(1);
+}
+
+API DWORD GetSysColor(int i)
+{
+	model();
+	lock();
+	DWORD c = i >= 0 && i <= 30 ? M.syscolour[i] : 0;
+	unlock();
+	RET(c);
 }
 
 API BOOL PrintWindow(HANDLE h, void *hdc, DWORD flags)
@@ -848,41 +857,46 @@ API intptr_t CallNextHookEx(HANDLE h, int code, uintptr_t w, intptr_t l) { (void
 static int down[256];
 static int shown[64], nshown;
 
+/* Win+D, Win+M, Win+Shift+M (t names what was pressed); the shell's "show desktop" is Win+D. */
+static void minimize_all(const char *t, unsigned vk, int shift)
+{
+	int restore_them = vk == 'M' ? shift : nshown > 0;
+	for (int i = 0; restore_them && i < nshown; i++) {
+		Win *w = win_of(M.win[shown[i]].h);
+		if (vk == 'D' && w && !(w->style & WS_MINIMIZE)) restore_them = 0;	/* changed since: show the desktop again */
+	}
+	if (restore_them) {
+		for (int i = nshown - 1; i >= 0; i--) {
+			Win *w = win_of(M.win[shown[i]].h);
+			if (w && (w->style & WS_MINIMIZE)) { restore(w); activate(w); }
+		}
+		say("%s: %d windows restored", t, nshown);
+		nshown = 0;
+		return;
+	}
+	if (shift) { say("%s: nothing to restore", t); return; }
+	nshown = 0;
+	for (int j = 0; j < M.nz; j++) {
+		Win *w = &M.win[M.z[j]];
+		if (M.z[j] == M.progman || !(w->style & WS_VISIBLE) || (w->style & WS_MINIMIZE)
+		    || (w->exstyle & WS_EX_TOOLWINDOW) || !prog_alive(w->prog)) continue;
+		minimize(w);
+		shown[nshown++] = M.z[j];
+	}
+	M.fg = M.win[M.progman].h;
+	say("%s: %d windows minimized", t, nshown);
+}
+
+void show_desktop(const char *t) { lock(); minimize_all(t, 'D', 0); unlock(); }
+
 static void shortcut(unsigned vk)
 {
 	int win = down[0x5B] || down[0x5C], ctrl = down[0x11] || down[0xA2] || down[0xA3];
 	int shift = down[0x10] || down[0xA0] || down[0xA1], alt = down[0x12] || down[0xA4] || down[0xA5];
 	char t[64];
 	key_text((ctrl ? 2 : 0) | (alt ? 1 : 0) | (shift ? 4 : 0) | (win ? 8 : 0), vk, t, sizeof t);
-	if (win && !ctrl && !alt && (vk == 'D' || vk == 'M')) {
-		int restore_them = vk == 'M' ? shift : nshown > 0;
-		for (int i = 0; restore_them && i < nshown; i++) {
-			Win *w = win_of(M.win[shown[i]].h);
-			if (vk == 'D' && w && !(w->style & WS_MINIMIZE)) restore_them = 0;	/* changed since: show the desktop again */
-		}
-		if (restore_them) {
-			for (int i = nshown - 1; i >= 0; i--) {
-				Win *w = win_of(M.win[shown[i]].h);
-				if (w && (w->style & WS_MINIMIZE)) { restore(w); activate(w); }
-			}
-			say("%s: %d windows restored", t, nshown);
-			nshown = 0;
-			return;
-		}
-		if (shift) { say("%s: nothing to restore", t); return; }
-		nshown = 0;
-		for (int j = 0; j < M.nz; j++) {
-			Win *w = &M.win[M.z[j]];
-			if (M.z[j] == M.progman || !(w->style & WS_VISIBLE) || (w->style & WS_MINIMIZE)
-			    || (w->exstyle & WS_EX_TOOLWINDOW) || !prog_alive(w->prog)) continue;
-			minimize(w);
-			shown[nshown++] = M.z[j];
-		}
-		M.fg = M.win[M.progman].h;
-		say("%s: %d windows minimized", t, nshown);
-		return;
-	}
-	if (win && ctrl) say("%s: virtual desktops are not part of the stand-in", t);
+	if (win && !ctrl && !alt && (vk == 'D' || vk == 'M')) minimize_all(t, vk, shift);
+	else if (win && ctrl) say("%s: virtual desktops are not part of the stand-in", t);
 }
 
 API uint32_t SendInput(uint32_t n, const uint8_t *in, int size)
