@@ -496,8 +496,8 @@ namespace PlainDesktop {
 			lock (Program.oBusyLock) {
 				Program.cmdBusy[6] = false;
 			}
-			// 隠した後（OK、キャンセル）は閉じる。Mono は DialogResult による閉じる時も UserClosing。
-			if (e.CloseReason == CloseReason.UserClosing && Visible) {
+			// モーダルは閉じても隠れるだけ。Mono は閉じた時にだけ ShowDialog で無効にしたフォームを戻す。
+			if (e.CloseReason == CloseReason.UserClosing && !Modal) {
 				Hide();
 				e.Cancel = true;
 			}

@@ -487,7 +487,7 @@ partial class DesktopPanel: Form
 		if (CurrentDesktopView(false, false) is CImage ||
 			oSave.LastImage == null) {
 			bkg = new CColor();
-			((CColor)bkg).Argb = SystemColors.Desktop.ToArgb();
+			((CColor)bkg).Argb = Program.DesktopColor.ToArgb();
 		} else bkg = oSave.LastImage;
 
 		ApplyDesktopView(bkg);

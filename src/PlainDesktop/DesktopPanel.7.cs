@@ -63,7 +63,7 @@ namespace PlainDesktop
 				cmsPanel.Close();
 				// With no default colour saved yet, the system desktop colour is offered as the
 				// starting value.
-				CColor rColor = this.oDefaultView as CColor ?? this.NewColor(System.Drawing.SystemColors.Desktop.ToArgb());
+				CColor rColor = this.oDefaultView as CColor ?? this.NewColor(Program.DesktopColor.ToArgb());
 				CColor rSetColor = this.InputSelectColor(fc == this.tsmiViewColorDefaultInput, rColor,
 						"既定のデスクトップ背景色", false);
 				if(rSetColor == null)

@@ -828,7 +828,7 @@ namespace PlainDesktop
 						object view;
 						if (string.IsNullOrEmpty(file))
 						{
-							int colori = SystemColors.Desktop.ToArgb();
+							int colori = Program.DesktopColor.ToArgb();
 							string name = null;
 							string palette = null;
 							name = Program.ColorName(colori);

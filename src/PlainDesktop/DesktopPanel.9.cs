@@ -738,7 +738,7 @@ internal partial class DesktopPanel : Form {
         // An empty file name means no wallpaper image, so the view becomes the system desktop
         // colour. A missing value throws in ToString above and returns null instead.
         if(file == "") {       // パターン無し（画像ファイルが指定されていない）
-            argb = SystemColors.Desktop.ToArgb();
+            argb = Program.DesktopColor.ToArgb();
             string? name = null, palette = null;
             // Colour and palette names are costly, so they are looked up only for bFull; otherwise
             // Name and Palette stay null.

@@ -1079,7 +1079,7 @@ namespace PlainDesktop
                 }
             }
             var lstr = new List<string>();
-            CCommand hk = null, hk0 = null; object op;
+            CCommand hk = null, hk0 = null; object op; string sk0 = null;
             var dd = DateTime.Now;
             // Command words are collected until the next key/mouse token or the end of the list.
             // The pending trigger then gets the command from those words. The end is handled as
@@ -1100,7 +1100,7 @@ namespace PlainDesktop
                         {
                             if (ErMsg == null) ErMsg = hk0 == null ?
                                     args[index - 1] + " に続いて mod+key または m+pos を指定してください。" :
-                                    str0 + " の実行内容が正しくありません。値: " + (lstr.Count == 0 ? null : string.Join(" ", lstr.ToArray()));
+                                    sk0 + " の実行内容が正しくありません。値: " + (lstr.Count == 0 ? null : string.Join(" ", lstr.ToArray()));
                             return false;
                         }
                         hk0.Cmd = ecmd;
@@ -1115,7 +1115,7 @@ namespace PlainDesktop
                         lstr.Clear();
                     }
                     if (str == null) break;
-                    hk0 = hk;
+                    hk0 = hk; sk0 = str0;
                 }
                 else lstr.Add(str);
             }

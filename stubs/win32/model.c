@@ -103,42 +103,80 @@ static int prog_index(const char *name)
 	return M.nprog++;
 }
 
-static void start_programs(void)
+/* The programs must not load this library again. */
+static char **prog_env(void)
 {
-	/* The programs must not load this library again. */
 	static char *env[256];
 	int n = 0;
+	if (env[0]) return env;
 	for (char **e = environ; *e && n < 255; e++)
 		if (strncmp(*e, "LD_PRELOAD=", 11)) env[n++] = *e;
 	env[n] = NULL;
-	for (int i = 0; i < M.nprog; i++) {
-		Prog *p = &M.prog[i];
-		char *argv[] = { p->path, NULL };
-		if (posix_spawn(&p->pid, p->path, NULL, NULL, argv, env) != 0) {
-			p->pid = -1;
-			say("win32 stand-in: cannot start %s: its windows do not exist", p->path);
-		}
+	return env;
+}
+
+static int ending;
+static void restart_explorer(int old);
+
+/* A window lives as long as the program that owns it: a program that has ended takes its
+   windows with it, as on Windows. A thread waits for each program, so its end is seen at once. */
+int prog_alive(int p) { return M.prog[p].pid > 0; }
+
+static void *wait_prog(void *arg)
+{
+	int p = (int)(intptr_t)arg;
+	lock();
+	pid_t pid = M.prog[p].pid;
+	unlock();
+	while (waitpid(pid, NULL, 0) < 0 && errno == EINTR) ;
+	lock();
+	if (!ending && M.prog[p].pid == pid) {
+		say("win32 stand-in: %s (pid %d) has ended, its windows are gone", M.prog[p].name, (int)pid);
+		M.prog[p].pid = -1;
+		if (p == M.win[M.progman].prog) restart_explorer(p);
 	}
+	unlock();
+	return NULL;
+}
+
+static void start_program(int p)
+{
+	Prog *g = &M.prog[p];
+	char *argv[] = { g->path, NULL };
+	/* The program blocks no signal, whichever thread starts it. */
+	sigset_t all, old;
+	posix_spawnattr_t a;
+	posix_spawnattr_init(&a);
+	sigemptyset(&all);
+	posix_spawnattr_setsigmask(&a, &all);
+	posix_spawnattr_setflags(&a, POSIX_SPAWN_SETSIGMASK);
+	int e = posix_spawn(&g->pid, g->path, NULL, &a, argv, prog_env());
+	posix_spawnattr_destroy(&a);
+	if (e) {
+		g->pid = -1;
+		say("win32 stand-in: cannot start %s: its windows do not exist", g->path);
+		return;
+	}
+	/* The waiting thread takes no signal of the program's runtime. */
+	pthread_t t;
+	sigfillset(&all);
+	pthread_sigmask(SIG_SETMASK, &all, &old);
+	if (!pthread_create(&t, NULL, wait_prog, (void *)(intptr_t)p)) pthread_detach(t);
+	pthread_sigmask(SIG_SETMASK, &old, NULL);
+}
+
+static void start_programs(void)
+{
+	for (int i = 0; i < M.nprog; i++) start_program(i);
 }
 
 __attribute__((destructor)) static void end_programs(void)
 {
+	lock();
+	ending = 1;
+	unlock();
 	for (int i = 0; i < M.nprog; i++)
 		if (M.prog[i].pid > 0) { kill(M.prog[i].pid, SIGTERM); waitpid(M.prog[i].pid, NULL, 0); }
-}
-
-/* A window lives as long as the program that owns it: a program that has ended takes its
-   windows with it, as on Windows. */
-int prog_alive(int p)
-{
-	Prog *g = &M.prog[p];
-	if (g->pid <= 0) return 0;
-	int st;
-	pid_t r = waitpid(g->pid, &st, WNOHANG);
-	if (r == 0 || (r < 0 && errno != ECHILD && kill(g->pid, 0) == 0)) return 1;
-	say("win32 stand-in: %s (pid %d) has ended, its windows are gone", g->name, (int)g->pid);
-	g->pid = -1;
-	return 0;
 }
 
 /* ---- the desktop file ---- */
@@ -281,6 +319,42 @@ static void load(void)
 	shell_start();
 }
 
+/* Windows starts explorer again when it has ended: the desktop (Progman > SHELLDLL_DefView >
+   FolderView, with the same icons) and the taskbar come back as new windows of the new process,
+   which also counts the desktop window as its own; explorer's folder windows stay closed. Called
+   under the lock. */
+static void restart_explorer(int old)
+{
+	int keep[8], n = 0, pm = M.progman, dv = M.defview, lv = M.listview;
+	for (int i = 1; i < M.nwin && n < 8; i++)
+		if (M.win[i].prog == old && (i == pm || i == dv || i == lv || !strcmp(M.win[i].cls, "Shell_TrayWnd"))) keep[n++] = i;
+	if (M.nprog >= 16 || M.nwin + n > 64) { say("win32 stand-in: %s is not started again: the model is full", M.prog[old].name); return; }
+	int p = M.nprog++, k = 0;
+	M.prog[p] = M.prog[old];
+	for (int j = 0; j < M.nz; j++) if (M.win[M.z[j]].prog != old) M.z[k++] = M.z[j];
+	M.nz = k;
+	HANDLE from[8], to[8];
+	for (int j = 0; j < n; j++) {
+		Win *o = &M.win[keep[j]];
+		HANDLE parent = 0;
+		for (int m = 0; m < j; m++) if (o->parent == from[m]) parent = to[m];
+		Win *w = add_win(o->cls, o->title, p, parent);
+		HANDLE h = w->h;
+		*w = *o;
+		w->h = h; w->parent = parent; w->prog = p; w->user = 0;
+		from[j] = o->h; to[j] = h;
+		int i = M.nwin - 1;
+		if (keep[j] == pm) M.progman = i;
+		else if (keep[j] == dv) M.defview = i;
+		else if (keep[j] == lv) M.listview = i;
+		else if (!parent) to_top(i);
+	}
+	M.win[0].prog = p;
+	start_program(p);
+	if (M.prog[p].pid > 0)
+		say("win32 stand-in: %s started again (pid %d), its desktop is 0x%lx", M.prog[p].name, (int)M.prog[p].pid, (unsigned long)M.win[M.progman].h);
+}
+
 void model(void) { pthread_once(&once, load); }
 
 /* ---- the user's registry: Windows always has HKCU\Control Panel\Colors (Background) and
@@ -383,6 +457,32 @@ __attribute__((constructor)) static void seed_registry(void)
 	reg_key("control panel/desktop", dn, dv, 3);
 	const char *gn[] = { "WallpaperSource", "WallpaperStyle", "TileWallpaper" };
 	reg_key("software/microsoft/internet explorer/desktop/general", gn, dv, 3);
+}
+
+/* Windows always has the user's Desktop folder; Mono's SpecialFolder.Desktop is the XDG desktop
+   folder (XDG_DESKTOP_DIR, else user-dirs.dirs, else $HOME/Desktop). It is made when missing. */
+__attribute__((constructor)) static void desktop_folder(void)
+{
+	const char *home = getenv("HOME"), *env = getenv("XDG_DESKTOP_DIR"), *cfg = getenv("XDG_CONFIG_HOME");
+	char path[1024], line[1024];
+	if (!home || !*home) return;
+	snprintf(path, sizeof path, "%s/Desktop", home);
+	if (env && *env) snprintf(path, sizeof path, "%s", env);
+	else {
+		if (cfg && *cfg) snprintf(line, sizeof line, "%s/user-dirs.dirs", cfg);
+		else snprintf(line, sizeof line, "%s/.config/user-dirs.dirs", home);
+		FILE *f = fopen(line, "r");
+		while (f && fgets(line, sizeof line, f)) {
+			char *v = line + 16, *e = strrchr(line, '"');
+			if (strncmp(line, "XDG_DESKTOP_DIR=\"", 17) || e <= v) continue;
+			*e = 0;
+			if (!strncmp(v + 1, "$HOME", 5)) snprintf(path, sizeof path, "%s%s", home, v + 6);
+			else snprintf(path, sizeof path, "%s", v + 1);
+		}
+		if (f) fclose(f);
+	}
+	struct stat st;
+	if (stat(path, &st) && mkdir(path, 0755)) say("win32 stand-in: cannot make the Desktop folder %s", path);
 }
 
 /* ---- lookups ---- */

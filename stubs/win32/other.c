@@ -168,9 +168,10 @@ API int32_t AssocQueryStringW(DWORD flags, DWORD str, const WCHAR *assoc, const 
 	RET(S_OK);
 }
 
-/* Digits compare as numbers, the rest without regard to case. */
+/* Digits compare as numbers, the rest without regard to case; NULL comes before any string. */
 API int StrCmpLogicalW(const WCHAR *a, const WCHAR *b)
 {
+	if (!a || !b) RET(a ? 1 : b ? -1 : 0);
 	while (*a && *b) {
 		if (*a >= '0' && *a <= '9' && *b >= '0' && *b <= '9') {
 			while (*a == '0') a++;

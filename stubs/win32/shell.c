@@ -2,7 +2,10 @@
  * Stand-in for Windows (not Windows, not Wine): the Makefile links this program into shell/ under
  * each "shell:::{CLSID}" name the stand-in answers. Mono starts it for Process.Start of that name
  * (it looks the name up on PATH); it hands its name to the program that started it, whose copy of
- * the stand-in acts on it (other.c).
+ * the stand-in acts on it (other.c). Linked as "notepad.exe" and "explorer.exe" too, the programs
+ * Windows keeps in its folders, which Mono also looks up on PATH: notepad.exe FILE leaves the file
+ * as it is, as an editor closed without changes; explorer.exe ARGS (/select,"file") opens no
+ * folder. Both say what they were given on standard error and end with 0.
  */
 #include <libgen.h>
 #include <stdio.h>
@@ -13,8 +16,13 @@
 
 int main(int argc, char **argv)
 {
-	(void)argc;
 	const char *name = basename(argv[0]);
+	if (!strcmp(name, "notepad.exe") || !strcmp(name, "explorer.exe")) {
+		fprintf(stderr, "%s", name);
+		for (int i = 1; i < argc; i++) fprintf(stderr, " %s", argv[i]);
+		fprintf(stderr, "%s\n", name[0] == 'n' ? ": closed, the file left as it is" : ": no folder window opened");
+		return 0;
+	}
 	struct sockaddr_un a = { .sun_family = AF_UNIX };
 	int n = snprintf(a.sun_path + 1, sizeof a.sun_path - 1, "win32-shell.%d", (int)getppid());
 	int s = socket(AF_UNIX, SOCK_DGRAM, 0);

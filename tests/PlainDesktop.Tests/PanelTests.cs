@@ -41,8 +41,6 @@ namespace PlainDesktop.Tests
 		{
 			App.Init();
 			if (App.F<Bitmap>(typeof(Program), "IconBmp") == null) { Program.SetIconBright(); Program.MakeIconBmp(); }
-			// Windows always has the user's Desktop folder (the button menu reads it).
-			Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
 			foreach (var f in new[] { "Panel", "Panel.xml" }) File.Delete(Path.Combine(Program.MyDataDir, f));
 			using (var b = new Bitmap(8, 8)) { using (var g = Graphics.FromImage(b)) g.Clear(Color.Red); b.Save(Image); }
 			var ready = new ManualResetEventSlim();
@@ -356,8 +354,8 @@ namespace PlainDesktop.Tests
 			Done();
 		}
 
-		// D9: keys run their commands (K: 表示したまま切替, O: 画像フォルダを開く); an unknown key is told
-		// in the tooltip once 無効なキーが押されたら表示する is on.
+		// D9: keys run their commands (K: 表示したまま切替, O: 画像フォルダを開く, S+L: 色名で選択); an
+		// unknown key is told in the tooltip once 無効なキーが押されたら表示する is on.
 		[Fact]
 		public void KeyCommands()
 		{
@@ -377,7 +375,52 @@ namespace PlainDesktop.Tests
 			var keep = Save.LastImage;
 			Save.LastImage = new CImage { File = p.Image, Style = "10", Tile = "0" };
 			try { Key(Keys.O); } finally { Save.LastImage = keep; }
+			// S+L shows the colour-name dialog over the panel (closed here by the fixture); once it is
+			// closed the panel answers again.
+			try {
+				Key(Keys.Shift | Keys.L);
+				Assert.True(p.Ui(() => Panel.Enabled));
+			} finally { p.Ui(() => { Program.nameDialog?.Dispose(); Program.nameDialog = null; }); }
+			Assert.Equal(new[] { "ColorNameDialog" }, Done());
+		}
+
+		/// <summary>Waits until done holds on the panel's thread (at most 20 s).</summary>
+		bool Until(Func<bool> done)
+		{
+			for (var end = DateTime.Now.AddSeconds(20); DateTime.Now < end; p.Wait(200)) if (p.Ui(done)) return true;
+			return false;
+		}
+
+		// D9: キー操作を編集 writes KeyCommand.txt and opens it in Notepad (the stand-in's leaves it
+		// as it is); when the editor ends, the file is read back, the keys stay and the file goes.
+		[Fact]
+		public void KeyCommandEdit()
+		{
+			string file = Path.Combine(Program.MyDataDir, "KeyCommand.txt");
+			var keys = Save.KeyCommand.Items.Select(i => i.Key).ToArray();
+			var edit = Get<ToolStripItem>("tsmiKeyCmdEdit");
+			try {
+				Click(edit);
+				Assert.True(Until(() => edit.Enabled && !File.Exists(file)));
+				Assert.Equal(keys, Save.KeyCommand.Items.Select(i => i.Key));
+			} finally { p.Ui(() => { FmKeyCode.This?.Dispose(); FmKeyCode.This = null; }); }
 			Done();
+		}
+
+		// D6: the button menu's アイコン配置を編集 writes DesktopIconLayout.txt and opens it in
+		// Notepad; when the editor ends unchanged, the kept layout stays and the file goes.
+		[Fact]
+		public void IconLayoutEdit()
+		{
+			Key(Keys.Shift | Keys.Home);
+			var kept = My.Dts[0].Icons;
+			string file = Path.Combine(Program.MyDataDir, "DesktopIconLayout.txt");
+			OpenMenu(Get<ContextMenuStrip>("cmsButton"), Buttons[0].Button);
+			try { Click(Get<ToolStripItem>("tsmiIconEditLayout")); }
+			finally { p.Ui(() => Get<ContextMenuStrip>("cmsButton").Close()); }
+			Assert.True(Until(() => DesktopPanel.editIL.Process == null && !File.Exists(file)));
+			Assert.Same(kept, My.Dts[0].Icons);
+			Assert.Empty(Done());
 		}
 
 		// The key commands on by default (CKeyCommand.Default), and the menu item that cycles them:
@@ -577,6 +620,64 @@ namespace PlainDesktop.Tests
 			Assert.Equal(name, o.MyDesktop.Items[0].Dts[0].Name);
 			Assert.NotNull(o.Date);
 		}
+
+		// D10: when Explorer ends, Windows (the stand-in) starts it again, and the panel restarts the
+		// program with its arguments once the new desktop is there: the program ends with 0 and a new
+		// one opens the panel.
+		[Fact]
+		public void ExplorerRestart()
+		{
+			var r = new Run();
+			string name = "pdt" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			var o = new DesktopPanel.CSave {
+				Version = "8.11.0.0", DtStgsMode = true, Taskbar = ETaskbar.Name,
+				MyDesktop = new DesktopPanel.CMyDesktop { Items = new[] { new DesktopPanel.CMyDesktopItem { Dts = new[] { new DesktopPanel.CDesktop { Name = name } } } } },
+			};
+			CDataAndSettings.Save(r.DataDir, "Panel", o, false, false, out string error);
+			Assert.Null(error);
+			var err = new List<string>();
+			var ended = new ManualResetEventSlim();
+			using (var proc = r.Start("-panel", "toggle")) {
+				proc.ErrorDataReceived += (s, e) => { if (e.Data == null) ended.Set(); else lock (err) err.Add(e.Data); };
+				proc.BeginErrorReadLine(); proc.StandardOutput.ReadToEndAsync();
+				try {
+					Assert.NotNull(Window(name));
+					int explorer = Pids("status", t => t.Contains("Name:\texplorer\n") && t.Contains("PPid:\t" + proc.Id + "\n")).Single();
+					using (var x = Process.GetProcessById(explorer)) x.Kill();
+					Assert.True(proc.WaitForExit(30000));
+					Assert.Equal(0, proc.ExitCode);
+					// The new program's panel closes on Escape; its stand-in's programs end with it.
+					string win = Window(name);
+					Assert.NotNull(win);
+					XDoTool("key --window " + win + " Escape");
+					Assert.True(ended.Wait(30000));
+				} finally {
+					if (!proc.HasExited) proc.Kill();
+					// A program of this HOME left running (the restarted one) is ended.
+					foreach (int id in Pids("environ", t => t.Contains("HOME=" + r.Home + "\0")))
+						try { using (var x = Process.GetProcessById(id)) x.Kill(); } catch { }
+				}
+			}
+			lock (err) {
+				Assert.Contains(err, l => l.StartsWith("win32 stand-in: explorer (pid ") && l.EndsWith(") has ended, its windows are gone"));
+				Assert.Contains(err, l => l.StartsWith("win32 stand-in: explorer started again"));
+			}
+		}
+
+		/// <summary>The visible window named name, waited for up to 40 s.</summary>
+		static string Window(string name)
+		{
+			string win = null;
+			for (var end = DateTime.Now.AddSeconds(40); win == null && DateTime.Now < end; Thread.Sleep(300))
+				win = XDoTool("search --onlyvisible --name ^" + name + "$").Split('\n').FirstOrDefault(l => l != "");
+			return win;
+		}
+
+		/// <summary>The running processes whose /proc/ID/file pick accepts.</summary>
+		static int[] Pids(string file, Func<string, bool> pick) =>
+			Directory.GetDirectories("/proc").Select(Path.GetFileName).Where(d => d.All(char.IsDigit)).Where(d => {
+				try { return pick(File.ReadAllText("/proc/" + d + "/" + file)); } catch { return false; }
+			}).Select(int.Parse).ToArray();
 
 		static string XDoTool(string args)
 		{

@@ -159,7 +159,7 @@ namespace PlainDesktop.Tests
 		[InlineData("時間が 0 以下です。 値: m:0", "m:0")]
 		[InlineData("除外距離が負の値です。 値: m:,,-1", "m:,,-1")]
 		[InlineData("引数が未定義、または指定が不正です。値: -bogus", "csa+F1", "-bogus")]
-		[InlineData("の実行内容が正しくありません。値: -stay", "csa+F1", "-stay")]
+		[InlineData("csa+F1 の実行内容が正しくありません。値: -stay", "csa+F1", "-stay")]
 		[InlineData("ホットキーでは method 2 SendInput は指定できません。", "csa+F1", "-plain", "2")]
 		[InlineData("ホットキーの指定でキーが重複しています。値: SCA+F1", "csa+F1", "-keycode", "acs+f1", "-keycode")]
 		[InlineData("マウス位置が重複しています。値: m+left と m+left32", "m+left", "-keycode", "m+left32", "-keycode")]
