@@ -29,7 +29,7 @@ namespace Library {
 			internal static double Seconds;
 			private static readonly List<TimeSpan> lsOverHeads = new List<TimeSpan>();
 			private static readonly Process process = Process.GetCurrentProcess();
-			private static readonly DateTime dtStart = DateTime.Now;
+			private static readonly DateTime dtStart = process.StartTime;	// CPU 時間と同じくプロセスの開始から
 			private static TimeSpan cpuPrev;
 			private static Timer tmSample;
 			private static volatile bool suspended, restart;

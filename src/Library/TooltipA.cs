@@ -263,7 +263,10 @@ namespace Library {
 					tmOpacity.Interval = Math.Max(1, prm.iOpacityInterval);
 					tmOpacity.Start();
 				} else Opacity = 1d;
+				Form fmActive = ActiveForm;
 				base.Show();
+				// 表示でキー入力を奪われたときは元のフォームへ返す
+				if (fmActive != null && fmActive != this && !fmActive.ContainsFocus) (fmActive.ActiveControl ?? fmActive).Focus();
 			} else {
 				Opacity = 1d;
 				Invalidate();

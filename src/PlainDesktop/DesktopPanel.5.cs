@@ -37,8 +37,8 @@ namespace PlainDesktop
 				// Index into NumberKeys equals the digit, so D0 gives 0 and D9 gives 9; -1 means
 				// the key was not a digit.
 				int numkey = Array.FindIndex(NumberKeys, k => k == numKey);
-				if (test)
-					return numkey != -1;
+				if (test && numkey != -1)
+					return true;
 				if (numkey != -1)
 				{
 					int result;
@@ -600,15 +600,14 @@ namespace PlainDesktop
 			{
 				if (FmHotKeyMouse.This != null && FmHotKeyMouse.This.Visible)
 					return;
-				// Menu check shows the enabled state, so its inverse is passed, while the mouse
-				// item passes its check as is; each matches what its Stay method expects.
+				// Menu check shows the enabled state, so its inverse is passed, as for the mouse item.
 				Stay.SwitchHotkey(! tsmiHotKey.Checked);
 			}
 			else if (item == tsmiMouse)
 			{
 				if (FmHotKeyMouse.This != null && FmHotKeyMouse.This.Visible)
 					return;
-				Stay.SwitchMouse(tsmiMouse.Checked);
+				Stay.SwitchMouse(! tsmiMouse.Checked);
 			}
 			else
 			{

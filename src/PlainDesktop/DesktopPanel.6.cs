@@ -540,6 +540,7 @@ namespace PlainDesktop
 				else if (y + size.Height > reg.Bottom)
 					y = reg.Bottom - size.Height;
 
+				StartPosition = FormStartPosition.Manual;
 				Left = x;
 				Top = y;
 			}

@@ -400,6 +400,7 @@ internal partial class DesktopPanel : Form {
             ReadAndSetIconHideMoveDelay(ref restartInit);
             ReadImageCacheMax(ref restartInit);
             ReadImageCacheImgSz(ref setMyDt);
+            ReadTipPathLenMax(ref setMyDt);
         } else if(item == tsmiToolBtSet) {
             ReadToolText(ref toolBtn);
             ReadToolBtSizeFactor(ref toolBtn);
@@ -651,7 +652,7 @@ internal partial class DesktopPanel : Form {
     void WatchWallpaperAndDtIcon(bool start) {
         // Same OS test as CurrentDesktopView. Changing one without the other would watch one key
         // while reading another.
-        bool w10 = Program.OsVersion >= 100 || Program.OsVersion <= 600;
+        bool w10 = Program.OsVersion >= 100 || Program.OsVersion <= 60;
         string[] saName = new string[] { (w10 ? "WallPaper" : "WallpaperSource"), "WallpaperStyle", "TileWallpaper" };    // ファイル名、引き伸ばし、並べて表示
         int nName = saName.Length;
         int i;
@@ -711,9 +712,9 @@ internal partial class DesktopPanel : Form {
     internal static object? CurrentDesktopView(bool bFull = false, bool bDirect = false) {
         string? file, style, tile;
         int j = Program.OsVersion;
-        bool w10 = j >= 100 || j <= 600;
+        bool w10 = j >= 100 || j <= 60;
         string subKey = w10 ? @"Control Panel\Desktop" : @"Software\Microsoft\Internet Explorer\Desktop\General"; 
-        // On OsVersion at or above 100 or at or below 600, the wallpaper is read from the Control
+        // On OsVersion at or above 100 or at or below 60, the wallpaper is read from the Control
         // Panel key's WallPaper value; otherwise from the Internet Explorer General key's
         // WallpaperSource. WatchWallpaperAndDtIcon uses the same test, so the watched key and the
         // read key always match.

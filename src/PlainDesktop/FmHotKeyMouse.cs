@@ -216,7 +216,7 @@ private void LvHkMsSelectedIndexChanged(object sender, EventArgs e)
       hasParam = help.r;
     }
   }
-  RtHelp.Rtf     = rtf;
+  if (rtf == null) RtHelp.Clear(); else RtHelp.Rtf = rtf;
   CxPlus.Checked = plus;
   CCommand cmd = (CCommand)LvHkMs.Items[index].Tag;
   cmd.Plus(out bool fixedSign);

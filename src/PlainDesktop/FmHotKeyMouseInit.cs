@@ -156,7 +156,12 @@ private void ReadCmdHelp()
       // The entry is stored as RTF including its closing newline, so it can be shown formatted in
       // RtHelp.
       RtHelp.Select(start, s + 1 - start);
-      LsCmdHelp.Add((cmdl, RtHelp.SelectedRtf, r));
+      string rtf = RtHelp.SelectedRtf;
+      // 書き出した RTF が読み戻せないとき (Mono は ASCII 以外の文字を \'XXXX と書く) は \uN? に直す
+      using (var rt = new RichTextBox { Rtf = rtf })
+        if (rt.Text.TrimEnd() != RtHelp.SelectedText.TrimEnd())
+          rtf = System.Text.RegularExpressions.Regex.Replace(rtf, @"\\'([0-9A-F]{4})", m => $"\\u{(short)Convert.ToUInt16(m.Groups[1].Value, 16)}?");
+      LsCmdHelp.Add((cmdl, rtf, r));
     }
   }
 }

@@ -283,7 +283,7 @@ namespace PlainDesktop {
 		this.LaKeyGeneral.Margin = new System.Windows.Forms.Padding(4,0,4,0);
 		this.LaKeyGeneral.Name = "LaKeyGeneral";
 		this.LaKeyGeneral.Padding = new System.Windows.Forms.Padding(4,4,4,4);
-		this.LaKeyGeneral.Size = new System.Drawing.Size(393, 34);
+		this.LaKeyGeneral.Size = new System.Drawing.Size(393, 39);
 		this.LaKeyGeneral.TabIndex = 2;
 		//
 		// LaKeyCode
@@ -294,7 +294,7 @@ namespace PlainDesktop {
 		this.LaKeyCode.Margin = new System.Windows.Forms.Padding(4,0,4,0);
 		this.LaKeyCode.Name = "LaKeyCode";
 		this.LaKeyCode.Padding = new System.Windows.Forms.Padding(4,4,4,4);
-		this.LaKeyCode.Size = new System.Drawing.Size(393, 34);
+		this.LaKeyCode.Size = new System.Drawing.Size(393, 39);
 		this.LaKeyCode.TabIndex = 4;
 		//
 		// LaExplanation

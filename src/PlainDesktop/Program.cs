@@ -1688,8 +1688,8 @@ namespace PlainDesktop
                     }
                     // The single & still evaluates both sides; for bool it gives the same result
                     // as &&.
-                    if (method == 0 & old) { ErMsg = "method 0 :::shell{ID} は XP, Vista では指定できません。値: " + str0; return false; }
-                    if (method == 2 & hotkey) { ErMsg = "ホットキーでは method 2 SendInput は指定できません。値: " + str0; return false; }
+                    if (method == 0 & old) { ErMsg = "method 0 :::shell{ID} は XP, Vista では指定できません。値: " + s0; return false; }
+                    if (method == 2 & hotkey) { ErMsg = "ホットキーでは method 2 SendInput は指定できません。値: " + s0; return false; }
                     if (cnt > 1) // メソッド指定、ミニマム方法指定のオプション指定
                     {
                         switch (strs[1])
@@ -1701,18 +1701,18 @@ namespace PlainDesktop
                             case "tog": case "to": case "toggleall": case "toggle": case "t":
                             case "": minAll = EMinimizeAll.Toggle; break;
                             default:
-                                ErMsg = "switch の指定が不正です。値: " + str0; return false;
+                                ErMsg = "switch の指定が不正です。値: " + strs[1]; return false;
                         }
-                        if (minAll != EMinimizeAll.Toggle && method != 1) { ErMsg = "method または switch の指定が不正です。toggle 以外を指定できるのは method 1 だけです。値: " + str0; return false; }
+                        if (minAll != EMinimizeAll.Toggle && method != 1) { ErMsg = "method または switch の指定が不正です。toggle 以外を指定できるのは method 1 だけです。値: " + str1; return false; }
                         if (cnt > 2)
                         {
-                            if (!Int32.TryParse(strs[2], out time) || time < 0) { ErMsg = "time の指定が不正です。値: " + str0; return false; }
+                            if (!Int32.TryParse(strs[2], out time) || time < 0) { ErMsg = "time の指定が不正です。値: " + strs[2]; return false; }
                         }
                     }
                     if (cnt > 3)
                     {
                         if (!Int32.TryParse(strs[3], out outtime) || outtime < 0)
-                        { ErMsg = "timeout の指定が不正です。値: " + str0; return false; }
+                        { ErMsg = "timeout の指定が不正です。値: " + strs[3]; return false; }
                     }
                 }
             }

@@ -162,6 +162,7 @@ namespace PlainDesktop {
 			stay = null; AutoDesktop.stay = null;
 			TmAutoDt.Stop(); TmAutoDtDelay.Stop(); TmIcon.Stop();
 			UnregisterHotKey(); DisposeMouseHook();
+			NiStay.Visible = false; NiStay.Dispose();
 			DesktopPanel.ClosePanelForm();
 			// When settings loading was cancelled, the other windows were never set up, so they
 			// are not touched.

@@ -651,7 +651,10 @@ API BOOL SystemParametersInfoW(uint32_t action, uint32_t ui, void *pv, uint32_t 
 		if (pv) u16to8(pv, p, sizeof p);
 		if (p[0] && stat(p, &st)) { unlock(); FAIL(ERROR_FILE_NOT_FOUND, 0); }
 		snprintf(M.wallpaper, sizeof M.wallpaper, "%s", p);
-		if (winini & 1) reg_set("control panel/desktop", "WallPaper", p);	/* SPIF_UPDATEINIFILE */
+		if (winini & 1) {	/* SPIF_UPDATEINIFILE; Windows 6.x also keeps the source file in Internet Explorer's key */
+			reg_set("control panel/desktop", "WallPaper", p);
+			reg_set("software/microsoft/internet explorer/desktop/general", "WallpaperSource", p);
+		}
 		say("SystemParametersInfo SPI_SETDESKWALLPAPER %s", p[0] ? p : "(none)");
 		wallpaper_changed();
 		break;

@@ -161,10 +161,10 @@ namespace PlainDesktop.Tests
 		[InlineData(null, 1, (int)EMinimizeAll.UnMinimize, -1, -1, "-pl", "1,unminimize")]
 		[InlineData(null, 2, (int)EMinimizeAll.Toggle, -1, -1, "-plain", "2,")]
 		[InlineData("method の指定が不正です。値: 3", 0, (int)EMinimizeAll.Toggle, 0, 0, "-plain", "3")]
-		[InlineData("switch の指定が不正です。値: -plain", 0, (int)EMinimizeAll.Toggle, 0, 0, "-plain", "1,x")]
-		[InlineData("method または switch の指定が不正です。toggle 以外を指定できるのは method 1 だけです。値: -plain", 0, (int)EMinimizeAll.Toggle, 0, 0, "-plain", "0,min")]
-		[InlineData("time の指定が不正です。値: -plain", 0, (int)EMinimizeAll.Toggle, 0, 0, "-plain", "0,tog,-5")]
-		[InlineData("timeout の指定が不正です。値: -plain", 0, (int)EMinimizeAll.Toggle, 0, 0, "-plain", "0,,10,x")]
+		[InlineData("switch の指定が不正です。値: x", 0, (int)EMinimizeAll.Toggle, 0, 0, "-plain", "1,x")]
+		[InlineData("method または switch の指定が不正です。toggle 以外を指定できるのは method 1 だけです。値: 0,min", 0, (int)EMinimizeAll.Toggle, 0, 0, "-plain", "0,min")]
+		[InlineData("time の指定が不正です。値: -5", 0, (int)EMinimizeAll.Toggle, 0, 0, "-plain", "0,tog,-5")]
+		[InlineData("timeout の指定が不正です。値: x", 0, (int)EMinimizeAll.Toggle, 0, 0, "-plain", "0,,10,x")]
 		public void PlainArguments(string error, int method, int minAll, int time, int timeout, params string[] args)
 		{
 			Assert.Equal(error == null ? ECmd.PlainDt : ECmd.Error, Read(out object para, args));
@@ -177,7 +177,7 @@ namespace PlainDesktop.Tests
 		public void PlainHotkeyRefusesSendInput()
 		{
 			Assert.Equal(ECmd.Error, Program.ReadCommand(new[] { "-plain", "2" }, 0, true, out _));
-			Assert.Equal("ホットキーでは method 2 SendInput は指定できません。値: -plain", Program.ErMsg);
+			Assert.Equal("ホットキーでは method 2 SendInput は指定できません。値: 2", Program.ErMsg);
 		}
 
 		[Fact]

@@ -359,6 +359,11 @@ namespace PlainDesktop.Tests
 		[Fact]
 		public void KeyCommands()
 		{
+			// A command key such as Right (アイコンを右へ移動) is taken as an input key, so focus does not
+			// move with it.
+			var right = new PreviewKeyDownEventArgs(Keys.Right);
+			p.Ui(() => App.Call(Panel, "ControlPreviewKeyDown", Panel, right));
+			Assert.True(right.IsInputKey);
 			Key(Keys.K);
 			Assert.False(DesktopPanel.bKeep);
 			Assert.Equal("「表示したままにする」を解除しました。", p.Tip);
@@ -382,6 +387,19 @@ namespace PlainDesktop.Tests
 				Assert.True(p.Ui(() => Panel.Enabled));
 			} finally { p.Ui(() => { Program.nameDialog?.Dispose(); Program.nameDialog = null; }); }
 			Assert.Equal(new[] { "ColorNameDialog" }, Done());
+		}
+
+		// D8: その他 > 設定 reads every text box of its menu, the tooltip's path length among them.
+		[Fact]
+		public void OtherSettingsRead()
+		{
+			int keep = Program.oSave.TipPathLengthMax;
+			var tb = Get<ToolStripTextBox>("tsTbTipPathLenMax");
+			p.Ui(() => tb.Text = DesktopPanel.TsiNameS(tb) + "300");
+			Click(Get<ToolStripItem>("tsmiDevSet"));
+			Assert.Contains("値が範囲外です。値: 300\r\n範囲: 36 から 255", p.Tip);
+			Assert.Equal(keep, Program.oSave.TipPathLengthMax);
+			Done();
 		}
 
 		/// <summary>Waits until done holds on the panel's thread (at most 20 s).</summary>
@@ -533,7 +551,8 @@ namespace PlainDesktop.Tests
 			try {
 				Assert.IsType<CColor>(View);
 				Assert.True(p.Ui(() => Program.DoCommand(ECmd.SwColorImage)));
-				Assert.Equal(p.Image, (View as CImage)?.File);
+				// The style is read from the key it was written to.
+				Assert.Equal((p.Image, "10"), ((View as CImage)?.File, (View as CImage)?.Style));
 				Assert.True(p.Ui(() => Program.DoCommand(ECmd.SwColorImage)));
 				Assert.IsType<CColor>(View);
 				Assert.Equal("", App.Reg(@"Control Panel\Desktop", "WallPaper"));
