@@ -5,18 +5,21 @@
  */
 #define _GNU_SOURCE
 #include "win32.h"
+#include <fcntl.h>
+#include <poll.h>
+#include <pthread.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <strings.h>
 #include <sys/stat.h>
+#include <time.h>
 #include <unistd.h>
 
 #define LVIS_SELECTED 2u
 
 HotKey hotkeys[64];
-static HANDLE hooks[16];
-static int nhooks_peak;
+static int nhooks, nhooks_peak;
 int dc_count(int peak);
 HANDLE dc_new(HANDLE hwnd);
 int dc_release(HANDLE hdc);
@@ -398,7 +401,7 @@ API DWORD GetGuiResources(HANDLE proc, DWORD flags)
 	switch (flags) {
 	case 0: RET(dc_count(0));
 	case 2: RET(dc_count(1));
-	case 1: { int n = 0; for (int i = 0; i < 16; i++) n += hooks[i] != 0; RET(n); }
+	case 1: RET(nhooks);
 	case 4: RET(nhooks_peak);
 	}
 	FAIL(ERROR_INVALID_PARAMETER, 0);
@@ -782,16 +785,20 @@ API BOOL RegisterHotKey(HANDLE hwnd, int id, uint32_t mod, uint32_t vk)
 	int free = -1;
 	for (int i = 0; i < 64; i++) {
 		HotKey *k = &hotkeys[i];
-		if ((k->state == 1 || k->state == 2) && (k->mod & 15) == (mod & 15) && k->vk == vk) { unlock(); FAIL(ERROR_HOTKEY_ALREADY_REGISTERED, 0); }
+		if (k->state && (k->mod & 15) == (mod & 15) && k->vk == vk) { unlock(); FAIL(ERROR_HOTKEY_ALREADY_REGISTERED, 0); }
 		if (!k->state && free < 0) free = i;
 	}
-	if (free < 0) { unlock(); FAIL(8, 0); }	/* a key X has no keysym for is kept but cannot be pressed */
-	hotkeys[free] = (HotKey){ hwnd, id, mod, vk, 1 };
+	if (free < 0) { unlock(); FAIL(8, 0); }
 	char t[64];
 	key_text(mod, vk, t, sizeof t);
+	if (!x_grab(mod, vk, 1)) {
+		say("RegisterHotKey %d %s: another X client holds the key", id, t);
+		unlock();
+		FAIL(ERROR_HOTKEY_ALREADY_REGISTERED, 0);
+	}
+	hotkeys[free] = (HotKey){ hwnd, id, mod, vk, 1 };
 	say("RegisterHotKey %d %s", id, t);
 	unlock();
-	x_grabs_changed();
 	RET(1);
 }
 
@@ -801,13 +808,13 @@ API BOOL UnregisterHotKey(HANDLE hwnd, int id)
 	lock();
 	for (int i = 0; i < 64; i++) {
 		HotKey *k = &hotkeys[i];
-		if ((k->state == 1 || k->state == 2) && k->hwnd == hwnd && k->id == id) {
+		if (k->state && k->hwnd == hwnd && k->id == id) {
 			char t[64];
 			key_text(k->mod, k->vk, t, sizeof t);
 			say("UnregisterHotKey %d %s", id, t);
-			k->state = k->state == 2 ? 3 : 0;
+			k->state = 0;
+			x_grab(k->mod, k->vk, 0);
 			unlock();
-			x_grabs_changed();
 			RET(1);
 		}
 	}
@@ -815,32 +822,102 @@ API BOOL UnregisterHotKey(HANDLE hwnd, int id)
 	FAIL(ERROR_HOTKEY_NOT_REGISTERED, 0);
 }
 
-/* Low-level hooks are kept, but no input reaches them: the stand-in has no input devices. */
+/* Low-level hooks. A WH_MOUSE_LL hook gets the pointer's moves and buttons of the X display,
+   queued by x11.c, on the thread that set it while that thread waits for messages: Mono's X11
+   message loop waits in libc's poll (a DllImport of "libc"), which the stand-in's mono.config
+   sends to hook_poll. Hooks are called newest first; CallNextHookEx calls the next one of the
+   thread. Other hooks (WH_KEYBOARD_LL) are kept but get nothing. */
+typedef intptr_t (*HOOKPROC)(int code, uintptr_t w, intptr_t l);
+typedef struct { HANDLE h; int type; HOOKPROC proc; pthread_t thread; int fd; } Hook;
+static Hook hooks[16];		/* newest first */
+int mouse_hooks;
+static struct { uint32_t msg; int x, y, data; DWORD time; } ring[256];	/* the last mouse events */
+static unsigned long nring;		/* events queued so far */
+static __thread unsigned long seen;	/* events the thread's hooks have had */
+static __thread int wake[2] = { -1, -1 };	/* written when an event is queued */
+static const char *mouse_msgs[] = { "WM_MOUSEMOVE", "WM_LBUTTONDOWN", "WM_LBUTTONUP", "", "WM_RBUTTONDOWN", "WM_RBUTTONUP", "",
+	"WM_MBUTTONDOWN", "WM_MBUTTONUP", "", "WM_MOUSEWHEEL", "WM_XBUTTONDOWN", "WM_XBUTTONUP", "", "WM_MOUSEHWHEEL" };
+
+/* The mouse hook of this thread after hooks[i] (i = -1: its first), or NULL (under lock). */
+static Hook *next_hook(int i)
+{
+	while (++i < nhooks) if (hooks[i].type == 14 && pthread_equal(hooks[i].thread, pthread_self())) return &hooks[i];
+	return NULL;
+}
+
+void mouse_event(uint32_t msg, int x, int y, int data)
+{
+	struct timespec t;
+	clock_gettime(CLOCK_BOOTTIME, &t);	/* as GetTickCount */
+	lock();
+	ring[nring++ % 256] = (typeof(ring[0])){ msg, x, y, data, (DWORD)(t.tv_sec * 1000 + t.tv_nsec / 1000000) };
+	for (int i = 0; i < nhooks; i++) if (hooks[i].type == 14 && write(hooks[i].fd, "", 1) < 0) continue;
+	unlock();
+}
+
+/* Hands the queued mouse events to the thread's first mouse hook, one at a time (a hook
+   procedure may wait for messages itself). */
+static void deliver(void)
+{
+	for (;;) {
+		lock();
+		Hook *k = next_hook(-1);
+		if (!k || seen == nring) { unlock(); return; }
+		if (nring - seen > 256) seen = nring - 256;
+		typeof(ring[0]) e = ring[seen++ % 256];
+		HOOKPROC proc = k->proc;
+		if (e.msg != 0x0200) say("%s %d,%d -> WH_MOUSE_LL 0x%lx", mouse_msgs[e.msg - 0x0200], e.x, e.y, (unsigned long)k->h);
+		unlock();
+		struct { POINT pt; DWORD mouseData, flags, time; uintptr_t extra; } ms = { { e.x, e.y }, (DWORD)e.data << 16, 0, e.time, 0 };
+		proc(0, e.msg, (intptr_t)&ms);	/* HC_ACTION */
+	}
+}
+
+/* libc's poll for Mono's message loop: also wakes when a mouse event is queued for a hook of
+   the thread, and calls the hooks. */
+API int hook_poll(struct pollfd *fds, unsigned long n, int timeout)
+{
+	if (wake[0] < 0) return poll(fds, n, timeout);
+	struct pollfd p[n + 1];
+	memcpy(p, fds, n * sizeof *p);
+	p[n] = (struct pollfd){ wake[0], POLLIN, 0 };
+	int r = poll(p, n + 1, timeout), e = errno;
+	memcpy(fds, p, n * sizeof *p);
+	char b[64];
+	if (r > 0 && p[n].revents) { r--; while (read(wake[0], b, sizeof b) > 0) continue; }
+	deliver();
+	errno = e;
+	return r;
+}
+
 API HANDLE SetWindowsHookExW(int type, void *proc, HANDLE hmod, DWORD thread)
 {
+	static HANDLE made;
 	if (!proc) FAIL(ERROR_INVALID_PARAMETER, 0);
 	if (!hmod && !thread) FAIL(1428, 0);	/* ERROR_HOOK_NEEDS_HMOD */
 	model();
+	if (wake[0] < 0 && pipe2(wake, O_NONBLOCK | O_CLOEXEC)) FAIL(8, 0);
 	lock();
-	for (int i = 0; i < 16; i++) if (!hooks[i]) {
-		hooks[i] = 0x50000 + 4 * i;
-		int n = 0;
-		for (int j = 0; j < 16; j++) n += hooks[j] != 0;
-		if (n > nhooks_peak) nhooks_peak = n;
-		say("SetWindowsHookEx %s 0x%lx", type == 14 ? "WH_MOUSE_LL" : type == 13 ? "WH_KEYBOARD_LL" : "hook", (unsigned long)hooks[i]);
-		unlock();
-		RET(hooks[i]);
-	}
+	if (nhooks == 16) { unlock(); FAIL(8, 0); }
+	if (type == 14 && !next_hook(-1)) seen = nring;	/* only events from now on */
+	memmove(&hooks[1], &hooks[0], nhooks++ * sizeof *hooks);
+	HANDLE h = 0x50000 + 4 * made++;
+	hooks[0] = (Hook){ h, type, (HOOKPROC)proc, pthread_self(), wake[1] };
+	if (nhooks > nhooks_peak) nhooks_peak = nhooks;
+	mouse_hooks += type == 14;
+	say("SetWindowsHookEx %s 0x%lx", type == 14 ? "WH_MOUSE_LL" : type == 13 ? "WH_KEYBOARD_LL" : "hook", (unsigned long)h);
 	unlock();
-	FAIL(8, 0);
+	x_hooks_changed();
+	RET(h);
 }
 
 API BOOL UnhookWindowsHookEx(HANDLE h)
 {
 	model();
 	lock();
-	for (int i = 0; i < 16; i++) if (h && hooks[i] == h) {
-		hooks[i] = 0;
+	for (int i = 0; i < nhooks; i++) if (h && hooks[i].h == h) {
+		mouse_hooks -= hooks[i].type == 14;
+		memmove(&hooks[i], &hooks[i + 1], (--nhooks - i) * sizeof *hooks);
 		say("UnhookWindowsHookEx 0x%lx", (unsigned long)h);
 		unlock();
 		RET(1);
@@ -849,7 +926,16 @@ API BOOL UnhookWindowsHookEx(HANDLE h)
 	FAIL(ERROR_INVALID_HOOK_HANDLE, 0);
 }
 
-API intptr_t CallNextHookEx(HANDLE h, int code, uintptr_t w, intptr_t l) { (void)h; (void)code; (void)w; (void)l; RET(0); }
+API intptr_t CallNextHookEx(HANDLE h, int code, uintptr_t w, intptr_t l)
+{
+	lock();
+	int i = 0;
+	while (i < nhooks && hooks[i].h != h) i++;
+	Hook *k = i < nhooks ? next_hook(i) : NULL;
+	HOOKPROC proc = k ? k->proc : NULL;
+	unlock();
+	RET(proc ? proc(code, w, l) : 0);
+}
 
 /* SendInput: keys pressed as the shell sees them. Win+D shows the desktop (and again brings
    the windows back), Win+M minimizes all, Win+Shift+M undoes it; other keys reach no window of

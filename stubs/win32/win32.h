@@ -127,16 +127,21 @@ int handle_close(HANDLE h);
 void *remote_ptr(pid_t pid, uintptr_t addr, size_t n);
 
 /* X11 (x11.c) */
-void x_grabs_changed(void);
+int x_grab(unsigned mod, unsigned vk, int grab);	/* 0: another X client holds the key */
+void x_hooks_changed(void);
 void x_post(HANDLE hwnd, uint32_t msg, uintptr_t w, intptr_t l);
 HANDLE x_window_at(int x, int y);
 
 /* hot keys (user32.c, read by x11.c under lock) */
-typedef struct { HANDLE hwnd; int id; unsigned mod, vk; int state; } HotKey;	/* state: 0 free, 1 wanted, 2 grabbed, 3 to ungrab */
+typedef struct { HANDLE hwnd; int id; unsigned mod, vk; int state; } HotKey;	/* state: 0 free, 1 grabbed */
 extern HotKey hotkeys[64];
 const char *vk_name(unsigned vk);
 unsigned long vk_keysym(unsigned vk);
 void key_text(unsigned mod, unsigned vk, char *out, size_t n);
+
+/* low-level mouse hooks (user32.c): x11.c follows the pointer while mouse_hooks > 0 (under lock) */
+extern int mouse_hooks;
+void mouse_event(uint32_t msg, int x, int y, int data);	/* data: the high word of mouseData */
 
 /* gdi (gdi32.c) */
 int render_desktop(void *graphics, int dx, int dy);
