@@ -1034,7 +1034,17 @@ namespace Library {
 						REG_NOTIFY_CHANGE eFilter,
 						IntPtr hEvent,
 						bool bAsync);
+				[DllImport("advapi32.dll", EntryPoint = "RegOpenKeyExW", CharSet = CharSet.Unicode)]
+				internal static extern int RegOpenKeyEx(
+						IntPtr hKey,
+						string sSubKey,
+						int nOptions,
+						int nSamDesired,
+						out IntPtr hResult);
+				[DllImport("advapi32.dll")]
+				internal static extern int RegCloseKey(IntPtr hKey);
 			}
+			private const int KEY_NOTIFY = 0x10;
 
 			internal delegate void DlgChanged(RegistryKey oRegKey);
 
@@ -1163,9 +1173,22 @@ namespace Library {
 				if (oThread.IsAlive) CloseRegKey();
 			}
  			private void Start() {
+				IntPtr hKeyByPath = IntPtr.Zero;
 				try {
-					IntPtr hRegKey = ((SafeHandle)typeof(RegistryKey).GetField("hkey",
-							BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oRegKey)).DangerousGetHandle();
+					FieldInfo fiHkey = typeof(RegistryKey).GetField("hkey", BindingFlags.NonPublic | BindingFlags.Instance);
+					if (fiHkey == null) {
+						//	hkey の無い RegistryKey は、同じキーをパスで開いたハンドルで待つ。
+						//	その RegistryKey は閉じ、値も読まない。同じキーを開いている間は全員が一つの値の写しを
+						//	共有し、ほかから書かれた値を読まないので、ここで開くと他のスレッドが古い値を読む。
+						string[] sParts = sKeyPath_.Split(new char[] {'\\'}, 2);
+						RegistryHive eHive = (RegistryHive)Enum.Parse(typeof(RegistryHive), sParts[0].Substring(5).Replace("_", ""), true);
+						int errOpen = NativeMethods.RegOpenKeyEx(new IntPtr((int)eHive), sParts[1], 0, KEY_NOTIFY, out hKeyByPath);
+						if (errOpen != 0) {
+							throw new Exception("RegOpenKeyEx()に失敗しました。戻値: " + errOpen.ToString());
+						}
+						oRegKey.Close();
+					}
+					IntPtr hRegKey = fiHkey == null ? hKeyByPath : ((SafeHandle)fiHkey.GetValue(oRegKey)).DangerousGetHandle();
 							//	直接プラットフォーム キー ハンドルを使うと、
 							//	アプリケーションドメインの連結が切れる可能性が出るが回避する方法がない。
 					while (true) {
@@ -1176,7 +1199,7 @@ namespace Library {
 							CloseRegKey();
 							throw new Exception("RegNotifyChangeKeyValue()に失敗しました。戻値: " + err.ToString());
 						}
-						oValueLatest_ = oRegKey.GetValue(sValueName_, oDefault_);
+						if (fiHkey != null) oValueLatest_ = oRegKey.GetValue(sValueName_, oDefault_);
 						if (SynchronizingObject != null && SynchronizingObject.InvokeRequired) {
 							SynchronizingObject.Invoke(dlgChanged, new object[] { oRegKey });
 						} else {
@@ -1187,6 +1210,7 @@ namespace Library {
 					//変更通知だけ行うメソッドなので、エラーは無視する。
 				}
 				CloseRegKey();
+				if (hKeyByPath != IntPtr.Zero) NativeMethods.RegCloseKey(hKeyByPath);
 			}
 			private void CloseRegKey() {
 				if (oRegKey == null) return;

@@ -80,6 +80,7 @@ int render_desktop(void *g, int dx, int dy)
 	if (dc_index((HANDLE)g) >= 0) return 1;	/* a DC of a window: there is no surface behind it here */
 	if (!gdiplus()) FAIL(ERROR_NOT_SUPPORTED, 0);
 	lock();
+	desktop_read();
 	int W = M.w, H = M.h, style = M.wpstyle, tile = M.wptile;
 	uint32_t c = M.colour;
 	WCHAR path[512];

@@ -310,6 +310,7 @@ static void load(void)
 	if (lvopt_auto) arrange();
 
 	M.syscolour[1] = M.colour;
+	desktop_read();
 	M.fg = pm->h;
 	for (int i = 0; i < M.nz; i++) {
 		Win *w = &M.win[M.z[i]];
@@ -409,14 +410,17 @@ static void reg_key(const char *key, const char *const *names, const char *const
 
 /* Sets one string value of a key, keeping its other values: SystemParametersInfo with
    SPIF_UPDATEINIFILE writes the wallpaper to the user's profile, as Windows does. Mono reads the
-   file again when the program next opens the key. */
+   file again when the program next opens the key. The new file, written outside the key's folder
+   (which RegNotifyChangeKeyValue watches), replaces the old one whole: a program reading it
+   meanwhile reads one or the other. Called under the lock. */
 void reg_set(const char *key, const char *name, const char *value)
 {
-	char path[1024], old[16384] = "";
+	char path[1024], tmp[1040], old[16384] = "";
 	if (!reg_path(key, path, sizeof path)) return;
 	FILE *f = fopen(path, "r");
 	if (f) { old[fread(old, 1, sizeof old - 1, f)] = 0; fclose(f); }
-	if (!(f = fopen(path, "w"))) { say("win32 stand-in: cannot write %s: %s is not kept", path, name); return; }
+	snprintf(tmp, sizeof tmp, "%s/.mono/registry/.values.%d", getenv("HOME"), (int)getpid());
+	if (!(f = fopen(tmp, "w"))) { say("win32 stand-in: cannot write %s: %s is not kept", path, name); return; }
 	fputs("<values>\n", f);
 	for (char *e = strstr(old, "<value "), *end; e; e = strstr(end, "<value ")) {
 		char *gt = strchr(e, '>');
@@ -431,6 +435,51 @@ void reg_set(const char *key, const char *name, const char *value)
 	reg_value(f, name, value);
 	fputs("</values>\n", f);
 	fclose(f);
+	rename(tmp, path);
+}
+
+/* Reads one string value of a key (Mono escapes its text as XML); 0 when it is missing. */
+static int reg_get(const char *key, const char *name, char *out, size_t n)
+{
+	char path[1024], xml[16384], pat[300];
+	FILE *f;
+	if (!reg_path(key, path, sizeof path) || !(f = fopen(path, "r"))) return 0;
+	xml[fread(xml, 1, sizeof xml - 1, f)] = 0;
+	fclose(f);
+	snprintf(pat, sizeof pat, "name=\"%s\"", name);
+	char *v = strcasestr(xml, pat), *p = v ? strchr(v, '>') : NULL;
+	if (!p) return 0;
+	static const char *ent[][2] = { { "&lt;", "<" }, { "&gt;", ">" }, { "&quot;", "\"" }, { "&apos;", "'" }, { "&amp;", "&" } };
+	size_t o = 0;
+	if (p[-1] != '/')	/* <value .../> holds "" */
+		for (p++; *p && *p != '<' && o + 1 < n; o++) {
+			int e = 0;
+			while (e < 5 && strncmp(p, ent[e][0], strlen(ent[e][0]))) e++;
+			out[o] = e < 5 ? ent[e][1][0] : *p;
+			p += e < 5 ? strlen(ent[e][0]) : 1;
+		}
+	out[o] = 0;
+	return 1;
+}
+
+/* The desktop colour and wallpaper are one for every program, as on Windows: the user's registry
+   (Control Panel\Colors Background, Control Panel\Desktop WallPaper) is what programs share, so a
+   value changed there since this program last read it, by whichever program, becomes the model's.
+   SetSysColors and SystemParametersInfo without SPIF_UPDATEINIFILE change this program's model
+   only. Called under the lock, and once when the model is loaded. */
+void desktop_read(void)
+{
+	static char bg[512], wp[512];
+	char v[512];
+	int r, g, b;
+	if (reg_get("control panel/colors", "Background", v, sizeof v) && strcmp(v, bg)) {
+		snprintf(bg, sizeof bg, "%s", v);
+		if (sscanf(v, "%d %d %d", &r, &g, &b) == 3) M.colour = M.syscolour[1] = (r & 255) | (g & 255) << 8 | (b & 255) << 16;
+	}
+	if (reg_get("control panel/desktop", "WallPaper", v, sizeof v) && strcmp(v, wp)) {
+		snprintf(wp, sizeof wp, "%s", v);
+		snprintf(M.wallpaper, sizeof M.wallpaper, "%s", v);
+	}
 }
 
 __attribute__((constructor)) static void seed_registry(void)

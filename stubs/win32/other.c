@@ -4,12 +4,14 @@
  */
 #define _GNU_SOURCE
 #include "win32.h"
+#include <ctype.h>
 #include <pthread.h>
 #include <spawn.h>
 #include <stdio.h>
 #include <string.h>
 #include <strings.h>
 #include <stdlib.h>
+#include <sys/inotify.h>
 #include <sys/socket.h>
 #include <sys/stat.h>
 #include <sys/un.h>
@@ -244,29 +246,68 @@ API BOOL GetTokenInformation(HANDLE token, int cls, void *info, DWORD len, DWORD
 	RET(1);
 }
 
-/* The desktop's registry values (wallpaper, colours) change when the model's do; a watcher
-   waiting synchronously wakes then. */
-static pthread_mutex_t regm = PTHREAD_MUTEX_INITIALIZER;
-static pthread_cond_t regc = PTHREAD_COND_INITIALIZER;
-static unsigned regseq;
+/* HKCU keys, which Mono keeps as folders of $HOME/.mono/registry/CurrentUser (the key path in
+   lower case), with the values in values.xml: Mono writes it when the program closes or flushes a
+   key it changed, this library when SystemParametersInfo writes the wallpaper. A key handle names
+   that folder; a watcher waiting synchronously wakes when a file in it is written, by whichever
+   program (the key's subkeys are not watched). */
+#define HKEY_CURRENT_USER 0x80000001u
+static char keys[16][600];	/* the folder of each open key handle, "" when free */
+static pthread_mutex_t keym = PTHREAD_MUTEX_INITIALIZER;
 
-void wallpaper_changed(void)
+static char *key_dir(HANDLE h)
 {
-	pthread_mutex_lock(&regm);
-	regseq++;
-	pthread_cond_broadcast(&regc);
-	pthread_mutex_unlock(&regm);
+	size_t i = (h - 0x4000) / 4;
+	return h >= 0x4000 && h % 4 == 0 && i < 16 && keys[i][0] ? keys[i] : NULL;
+}
+
+API int32_t RegOpenKeyExW(HANDLE root, const WCHAR *sub, DWORD options, DWORD access, HANDLE *out)
+{
+	(void)options; (void)access;
+	const char *home = getenv("HOME");
+	char k[512], path[600];
+	struct stat st;
+	if ((uint32_t)root != HKEY_CURRENT_USER || !home) RET(ERROR_FILE_NOT_FOUND);	/* the stand-in has HKCU only */
+	u16to8(sub, k, sizeof k);
+	for (char *c = k; *c; c++) *c = *c == '\\' ? '/' : tolower((unsigned char)*c);
+	snprintf(path, sizeof path, "%s/.mono/registry/CurrentUser/%s", home, k);
+	if (stat(path, &st) || !S_ISDIR(st.st_mode)) RET(ERROR_FILE_NOT_FOUND);
+	pthread_mutex_lock(&keym);
+	int i = 0;
+	while (i < 16 && keys[i][0]) i++;
+	if (i < 16) snprintf(keys[i], sizeof keys[i], "%s", path);
+	pthread_mutex_unlock(&keym);
+	if (i == 16) RET(8);	/* ERROR_NOT_ENOUGH_MEMORY */
+	*out = 0x4000 + 4 * i;
+	RET(0);
+}
+
+API int32_t RegCloseKey(HANDLE key)
+{
+	pthread_mutex_lock(&keym);
+	char *d = key_dir(key);
+	if (d) d[0] = 0;
+	pthread_mutex_unlock(&keym);
+	RET(d ? 0 : ERROR_INVALID_HANDLE);
 }
 
 API int32_t RegNotifyChangeKeyValue(HANDLE key, BOOL subtree, DWORD filter, HANDLE event, BOOL async)
 {
 	(void)subtree; (void)filter;
-	if (!key) RET(ERROR_INVALID_HANDLE);
+	char dir[600], ev[4096];
 	if (async || event) RET(ERROR_INVALID_HANDLE);	/* no Win32 events exist here */
-	pthread_mutex_lock(&regm);
-	unsigned s = regseq;
-	while (s == regseq) pthread_cond_wait(&regc, &regm);
-	pthread_mutex_unlock(&regm);
+	pthread_mutex_lock(&keym);
+	char *d = key_dir(key);
+	if (d) snprintf(dir, sizeof dir, "%s", d);
+	pthread_mutex_unlock(&keym);
+	if (!d) RET(ERROR_INVALID_HANDLE);
+	int fd = inotify_init1(IN_CLOEXEC);
+	if (fd < 0 || inotify_add_watch(fd, dir, IN_CLOSE_WRITE | IN_MOVED_TO) < 0) {
+		if (fd >= 0) close(fd);
+		RET(ERROR_FILE_NOT_FOUND);
+	}
+	(void)read(fd, ev, sizeof ev);	/* a signal ends the wait too: Mono interrupts the call to end the thread */
+	close(fd);
 	RET(0);
 }
 

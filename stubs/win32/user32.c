@@ -643,6 +643,7 @@ API BOOL SystemParametersInfoW(uint32_t action, uint32_t ui, void *pv, uint32_t 
 	switch (action) {
 	case 0x0073:	/* SPI_GETDESKWALLPAPER: ui = buffer length in characters */
 		if (!pv || !ui) { unlock(); FAIL(ERROR_INVALID_PARAMETER, 0); }
+		desktop_read();
 		u8to16(M.wallpaper, pv, ui);
 		break;
 	case 0x0014: {	/* SPI_SETDESKWALLPAPER: "" leaves the colour alone */
@@ -653,7 +654,6 @@ API BOOL SystemParametersInfoW(uint32_t action, uint32_t ui, void *pv, uint32_t 
 		snprintf(M.wallpaper, sizeof M.wallpaper, "%s", p);
 		if (winini & 1) reg_set("control panel/desktop", "WallPaper", p);	/* SPIF_UPDATEINIFILE */
 		say("SystemParametersInfo SPI_SETDESKWALLPAPER %s", p[0] ? p : "(none)");
-		wallpaper_changed();
 		break;
 	}
 	case 0x0048: case 0x0049: {	/* SPI_GETANIMATION, SPI_SETANIMATION */
@@ -697,7 +697,6 @@ API BOOL SetSysColors(int n, const int32_t *el, const int32_t *rgb)
 		snprintf(name, sizeof name, "%d", el[i]);
 		say("SetSysColors %s%s %u,%u,%u", el[i] == 1 ? "COLOR_DESKTOP" : "COLOR_", el[i] == 1 ? "" : name, c & 255, c >> 8 & 255, c >> 16);
 	}
-	if (n > 0) wallpaper_changed();
 	unlock();
 	RET(1);
 }
@@ -706,6 +705,7 @@ API DWORD GetSysColor(int i)
 {
 	model();
 	lock();
+	if (i == 1) desktop_read();	/* COLOR_DESKTOP */
 	DWORD c = i >= 0 && i <= 30 ? M.syscolour[i] : 0;
 	unlock();
 	RET(c);

@@ -108,7 +108,7 @@ int is_desktop_part(HANDLE h);
 void arrange(void);
 int lv_cellw(void);
 void lv_rect(int i, int code, RECT *r);
-void wallpaper_changed(void);
+void desktop_read(void);		/* the desktop colour and wallpaper others wrote to the registry (model.c) */
 void reg_set(const char *key, const char *name, const char *value);	/* HKCU, as Mono keeps it (model.c) */
 void show_desktop(const char *t);	/* the shell's "show desktop", as Win+D (user32.c) */
 void shell_start(void);			/* starts answering the shell's names (other.c) */

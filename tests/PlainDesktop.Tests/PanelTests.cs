@@ -465,6 +465,23 @@ namespace PlainDesktop.Tests
 			Done();
 		}
 
+		// D10: another program's -color reaches the panel through the registry watcher: the current
+		// desktop setting keeps the colour, which GetSysColor reads here too.
+		[Fact]
+		public void OutsideColorRecorded()
+		{
+			var keep = My.Dts[0].View;
+			try {
+				Assert.Equal(0, new Run(Environment.GetEnvironmentVariable("HOME")).Exe(60000, "-color", "255,0,0").ExitCode);
+				Assert.True(Until(() => (My.Dts[0].View as CColor)?.Argb == Color.Red.ToArgb()));
+				Assert.Equal(Color.Red.ToArgb(), Program.DesktopColor.ToArgb());
+			} finally {
+				My.Dts[0].View = keep;
+				MouseUp(Buttons[0].Button, MouseButtons.Left);
+			}
+			Done();
+		}
+
 		/// <summary>Position of the icon that the stand-in's desktop has selected (メモ.txt).</summary>
 		(int X, int Y) Selected() => p.Ui(() => {
 			var icon = DesktopPanel.DtIcon;

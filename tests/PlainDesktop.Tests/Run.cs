@@ -25,6 +25,9 @@ namespace PlainDesktop.Tests
 		internal int ExitCode;
 		internal string Err, Out;
 
+		/// <summary>home: a HOME to share (Mono's registry) instead of a new one.</summary>
+		internal Run(string home = null) { if (home != null) Home = home; }
+
 		/// <summary>Runs the program to its end (killed after timeoutMs) and keeps its output.</summary>
 		internal Run Exe(int timeoutMs, params string[] args)
 		{
