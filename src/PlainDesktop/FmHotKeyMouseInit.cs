@@ -123,6 +123,7 @@ private void ReadCmdHelp()
   int    len  = d.Length;
   int    s    = 0;
   LsCmdHelp = new List<(string cmdl, string rtf, bool r)>();
+  var rtBack = new RichTextBox();  // 書き出した RTF の読み戻し用
   // Walks the help RTF line by line. A line starting in bold begins an entry, and that entry runs
   // up to the next empty line.
   while (true) {
@@ -158,12 +159,13 @@ private void ReadCmdHelp()
       RtHelp.Select(start, s + 1 - start);
       string rtf = RtHelp.SelectedRtf;
       // 書き出した RTF が読み戻せないとき (Mono は ASCII 以外の文字を \'XXXX と書く) は \uN? に直す
-      using (var rt = new RichTextBox { Rtf = rtf })
-        if (rt.Text.TrimEnd() != RtHelp.SelectedText.TrimEnd())
-          rtf = System.Text.RegularExpressions.Regex.Replace(rtf, @"\\'([0-9A-F]{4})", m => $"\\u{(short)Convert.ToUInt16(m.Groups[1].Value, 16)}?");
+      rtBack.Rtf = rtf;
+      if (rtBack.Text.TrimEnd() != RtHelp.SelectedText.TrimEnd())
+        rtf = System.Text.RegularExpressions.Regex.Replace(rtf, @"\\'([0-9A-F]{4})", m => $"\\u{(short)Convert.ToUInt16(m.Groups[1].Value, 16)}?");
       LsCmdHelp.Add((cmdl, rtf, r));
     }
   }
+  rtBack.Dispose();
 }
 
 /// <summary>
