@@ -143,14 +143,20 @@ static void start_program(int p)
 {
 	Prog *g = &M.prog[p];
 	char *argv[] = { g->path, NULL };
-	/* The program blocks no signal, whichever thread starts it. */
+	/* The program blocks no signal, whichever thread starts it, and holds none of this process's
+	   files but its standard ones: a pipe another thread is making for its own child stays that
+	   child's, as Windows' programs inherit no handle of the caller. */
 	sigset_t all, old;
 	posix_spawnattr_t a;
+	posix_spawn_file_actions_t fa;
 	posix_spawnattr_init(&a);
+	posix_spawn_file_actions_init(&fa);
+	posix_spawn_file_actions_addclosefrom_np(&fa, 3);
 	sigemptyset(&all);
 	posix_spawnattr_setsigmask(&a, &all);
 	posix_spawnattr_setflags(&a, POSIX_SPAWN_SETSIGMASK);
-	int e = posix_spawn(&g->pid, g->path, NULL, &a, argv, prog_env());
+	int e = posix_spawn(&g->pid, g->path, &fa, &a, argv, prog_env());
+	posix_spawn_file_actions_destroy(&fa);
 	posix_spawnattr_destroy(&a);
 	if (e) {
 		g->pid = -1;

@@ -386,6 +386,7 @@ API BOOL CreateProcessWithTokenW(HANDLE token, DWORD logon, const WCHAR *app, WC
 	args[k] = NULL;
 	posix_spawn_file_actions_t fa;
 	posix_spawn_file_actions_init(&fa);
+	posix_spawn_file_actions_addclosefrom_np(&fa, 3);	/* no handle is inherited */
 	if (dir) { u16to8(dir, cwd, sizeof cwd); posix_spawn_file_actions_addchdir_np(&fa, cwd); }
 	pid_t pid;
 	extern char **environ;
