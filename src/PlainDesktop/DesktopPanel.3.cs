@@ -637,7 +637,8 @@ namespace PlainDesktop
       // With no selection, all icons move. This may ask the user first when WarnLineup is on.
       if (flag && DesktopPanel.oSave.DtIcon.WarnLineup && this.WarnDtIconLineUpCancel(length))
         return false;
-      this.MsgDtIconArrangeSnapIf("アイコンを指定の位置に移動することが");
+      if (this.MsgDtIconArrangeSnapIf("アイコンを指定の位置に移動することが") == DialogResult.Cancel)
+        return false;
       int count = DesktopPanel.DtIcon.Count;
       List<CDesktopIcon> cdesktopIconList = new List<CDesktopIcon>();
       int val1 = 0;

@@ -251,7 +251,8 @@ namespace PlainDesktop
 
       if (tgAll && oSave.DtIcon.WarnLineup && WarnDtIconLineUpCancel(selnum))
         return;
-      MsgDtIconArrangeSnapIf("アイコンを整列することが");
+      if (MsgDtIconArrangeSnapIf("アイコンを整列することが") == DialogResult.Cancel)
+        return;
 
       CDesktopIcon[] icons = GetNameAndPositionAll();
       if ((iconSort & EDtIconSort.NeedShellInfo) != 0)
@@ -765,7 +766,8 @@ namespace PlainDesktop
       bool tgAll = selnum == 0;
       if (tgAll && oSave.DtIcon.WarnLineup && WarnDtIconLineUpCancel(selnum))
         return;
-      MsgDtIconArrangeSnapIf("アイコンを格子に合わせることが");
+      if (MsgDtIconArrangeSnapIf("アイコンを格子に合わせることが") == DialogResult.Cancel)
+        return;
 
       CDesktopIcon[] icons = GetNameAndPositionAll();
       List<int> ascIcons = new List<int>();

@@ -1117,6 +1117,8 @@ namespace PlainDesktop
                     if (str == null) break;
                     hk0 = hk; sk0 = str0;
                 }
+                // 最初の語は mod+key または m+pos
+                else if (hk0 == null) { ErMsg = err; return false; }
                 else lstr.Add(str);
             }
 

@@ -578,8 +578,7 @@ namespace PlainDesktop {
 			stay.DisposeMouseHook();
 			if(enable) { stay.SetMouseHook(); }
 			oSave.DisableMouse = !enable;
-			// Returns the new state, not success.
-			return enable;
+			return true;
 		}
 		internal void GetHotKeyMouseList(bool off, out string hotkey, out bool disHot,
 		out string mouse, out bool disMouse) {

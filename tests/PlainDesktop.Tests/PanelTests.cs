@@ -514,7 +514,17 @@ namespace PlainDesktop.Tests
 			return p.Ui(() => Program.DoCommand(cmd, para));
 		}
 
-		// C1: -moveicon moves the selected icons by the icon image size, +moveicon by one pixel.
+		/// <summary>Command args with Explorer's snap to grid on, its box answered with キャンセル.</summary>
+		void SnapCancel(params string[] args)
+		{
+			p.Answer = DialogResult.Cancel;
+			p.Ui(() => DesktopPanel.DtIcon.ExtendedListViewStyle |= (int)NativeMethods.LVS_EX_SNAPTOGRID);
+			try { Assert.True(Command(args)); }
+			finally { p.Ui(() => DesktopPanel.DtIcon.ExtendedListViewStyle &= ~(int)NativeMethods.LVS_EX_SNAPTOGRID); p.Answer = DialogResult.OK; }
+		}
+
+		// C1: -moveicon moves the selected icons by the icon image size, +moveicon by one pixel;
+		// キャンセル in the snap to grid box moves nothing.
 		[Fact]
 		public void MoveIcon()
 		{
@@ -525,11 +535,14 @@ namespace PlainDesktop.Tests
 			Assert.True(Command("+mo", "up"));
 			Assert.Equal((a.X, a.Y + size - 1), Selected());
 			Assert.True(Command("-mo", "up"));
+			var b = Selected();
+			SnapCancel("-mo", "down");
+			Assert.Equal(b, Selected());
 			Done();
 		}
 
 		// C2: -fiticon moves the selected icons onto the grid; a second time they are on it already;
-		// Back (整列等を戻す) puts them where they were.
+		// Back (整列等を戻す) puts them where they were. キャンセル in the snap to grid box moves nothing.
 		[Fact]
 		public void FitIcon()
 		{
@@ -538,6 +551,8 @@ namespace PlainDesktop.Tests
 			var off = Selected();
 			try {
 				Assert.Equal((a.X + 17, a.Y + 13), off);
+				SnapCancel("-fi", "near");
+				Assert.Equal(off, Selected());
 				Assert.True(Command("-fiticon", "near"));
 				var b = Selected();
 				Assert.NotEqual(off, b);

@@ -158,6 +158,7 @@ namespace PlainDesktop.Tests
 		[InlineData("マウスのオプションは [時間],[許容距離],[除外距離],[クリック時許容距離] です。値: m:1,2,3,4,5", "m:1,2,3,4,5")]
 		[InlineData("時間が 0 以下です。 値: m:0", "m:0")]
 		[InlineData("除外距離が負の値です。 値: m:,,-1", "m:,,-1")]
+		[InlineData("マウス位置の分割数、または、分割位置が不正です。値： 3, 4", "m+right34", "-color", "1,1,1")]
 		[InlineData("引数が未定義、または指定が不正です。値: -bogus", "csa+F1", "-bogus")]
 		[InlineData("csa+F1 の実行内容が正しくありません。値: -stay", "csa+F1", "-stay")]
 		[InlineData("ホットキーでは method 2 SendInput は指定できません。", "csa+F1", "-plain", "2")]
@@ -392,7 +393,7 @@ namespace PlainDesktop.Tests
 				StayEnv.Stay(() => {
 					MouseHook Hook() => App.F<MouseHook>(typeof(Stay), "mouseHook");
 					Assert.True(Stay.SwitchHotkey(false));
-					Assert.False(Stay.SwitchMouse(false));
+					Assert.True(Stay.SwitchMouse(false));
 					Assert.Equal((true, true), (Stay.oSave.DisableHotKey, Stay.oSave.DisableMouse));
 					Assert.Null(Stay.keyHook); Assert.Null(Hook());
 					Stay.stay.ResetHotkeyAndMouse();
