@@ -291,6 +291,8 @@ namespace PlainDesktop
 				// may be disposed with them and its Image would no longer be reachable.
 				var last_img = pbIcon == null || pbIcon.IsDisposed ? null : pbIcon.Image;
 
+				foreach( var cms in new ContextMenuStrip[] { cmsBtKeep, cmsPanel, cmsButton, cmsBtMyDt, cmsBtAutoDt } )
+					Program.DisposeMenu( cms );
 				components.Dispose( );
 
 				// 破棄しないとメモリリークする

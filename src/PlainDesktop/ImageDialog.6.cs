@@ -17,6 +17,7 @@ namespace PlainDesktop {
                 DisposeImage(pbView);
 
                 if (components != null) {
+                    Program.DisposeMenu(contextMenuStrip);
                     components.Dispose();
                 }
             }

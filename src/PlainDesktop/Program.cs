@@ -3135,6 +3135,17 @@ namespace PlainDesktop
                 }
             }
         }
+        /// <summary>
+        /// メニューをドロップダウンごと破棄する。Mono は ContextMenuStrip を components に加えず、
+        /// ToolStripDropDownItem.Dispose もドロップダウンを破棄しないため、終了時のファイナライザー
+        /// でテキストボックスが破棄されて例外になる。
+        /// </summary>
+        internal static void DisposeMenu(ToolStrip menu)
+        {
+            foreach (ToolStripItem tsi in menu.Items)
+                if (tsi is ToolStripDropDownItem tsdi && tsdi.HasDropDownItems) DisposeMenu(tsdi.DropDown);
+            menu.Dispose();
+        }
         internal static int DpiScl(int v) { return !DpiScaling ? v : (int)Math.Round(v * DpiScale); }
         internal static int DpiUnS(int v) { return !DpiScaling ? v : (int)Math.Round(v / DpiScale); }
 
