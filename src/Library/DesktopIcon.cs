@@ -28,9 +28,6 @@ namespace Library {
         const int LVS_AUTOARRANGE = 0x00000100;//アイコンを自動整列
         const int LVS_ALIGNLEFT = 0x00000800;//アイコンをクライアント ウィンドウの左端に配置します。
 
-        // ListView General Purpose Messages
-        const uint LVM_FIRST = 0x1000;
-
         internal IntPtr hSysListView32;
         IntPtr shRect, shPoint;
         IntPtr hProcDt = IntPtr.Zero; //デスクトップウィンドウのプロセスハンドル
@@ -294,8 +291,10 @@ namespace Library {
                 lvItem.iItem = i;
                 if(!NativeMethods.WriteProcessMemory(hProcDt, shLvItem, ref lvItem, shLvItemSize, ref iReadSize))
                     throw new Win32Exception();
-                if(NativeMethods.SendMessage(hSysListView32, LVM_FIRST + 45, i, shLvItem) == IntPtr.Zero) // LVM_GETITEMTEXTA
-                    throw new Exception("SendMessage(hSysListView32, LVM_GETITEMTEXT) failed.");
+                if(NativeMethods.SendMessage(hSysListView32, NativeMethods.LVM_GETITEMTEXTW, i, shLvItem) == IntPtr.Zero) {
+                    if(name == "") return i;
+                    continue;
+                }
                 if(!NativeMethods.ReadProcessMemory(hProcDt, shName, sbName, shNameSize, ref iReadSize))
                     throw new Win32Exception();
                 // This returns the first exact, case-sensitive match only.
@@ -535,7 +534,10 @@ namespace Library {
                     needRefresh = true;
                     iconSize = SizeShell[shellN];
                 }
-                if(size == iconSize) return needRefresh;
+                if(size == iconSize) {
+                    if(!hideIf && hided) Show();
+                    return needRefresh;
+                }
             }//if(testShell) 
 
             fnHide();

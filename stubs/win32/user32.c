@@ -243,16 +243,9 @@ static intptr_t lv_message(uint32_t msg, uint32_t wp, intptr_t lp)
 	}
 	case 0x1037:	/* LVM_GETEXTENDEDLISTVIEWSTYLE */
 		return M.lvexstyle;
-	case 0x1073:	/* LVM_GETITEMTEXTW */
-	case 0x102D: {	/* LVM_GETITEMTEXTA, whose narrow text is UTF-8 here */
+	case 0x1073: {	/* LVM_GETITEMTEXTW */
 		LVITEMW *it = remote_ptr(ex, lp, sizeof *it);
 		if (!it || i < 0 || i >= M.nicon || it->cchTextMax <= 0) return 0;
-		if (msg == 0x102D) {
-			char *t = remote_ptr(ex, it->pszText, it->cchTextMax);
-			if (!t) return 0;
-			snprintf(t, it->cchTextMax, "%s", M.icon[i].name);
-			return strlen(t);
-		}
 		WCHAR *t = remote_ptr(ex, it->pszText, it->cchTextMax * sizeof(WCHAR));
 		return t ? u8to16(M.icon[i].name, t, it->cchTextMax) : 0;
 	}

@@ -565,6 +565,28 @@ namespace PlainDesktop.Tests
 			Done();
 		}
 
+		// D6: a size of the icon size menu that is one of Explorer's own, with the size item of
+		// アイコン表示操作 on: the icons hidden while Explorer's sizes are measured are shown again.
+		[Fact]
+		public void IconSizeShowsIcons()
+		{
+			var icon = DesktopPanel.DtIcon;
+			var keep = Save.DtIcon.ShowProcess;
+			Save.DtIcon.ShowProcess |= DesktopPanel.EIconShPrc.Resize;
+			p.Ui(() => icon.ResetIconShell());
+			OpenMenu(Get<ContextMenuStrip>("cmsButton"), Buttons[0].Button);
+			try {
+				Click(Get<ToolStripItem>("tsmiIconSize5"));
+				Assert.Equal(96, p.Ui(() => icon.ImageSize()));
+				Assert.True(p.Ui(() => icon.Visible));
+			} finally {
+				Click(Get<ToolStripItem>("tsmiIconSize3"));
+				Save.DtIcon.ShowProcess = keep;
+				p.Ui(() => { Get<ContextMenuStrip>("cmsButton").Close(); icon.Show(); });
+			}
+			Done();
+		}
+
 		[Fact]
 		public void IconArgumentErrors()
 		{
