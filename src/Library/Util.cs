@@ -253,8 +253,9 @@ namespace Library {
 				}
 					//	距離を比較する指標は、8ビット値の差を2乗して各々加算したもの。
 					//	pow(R差,2)+pow(G差,2)+pow(B差,2)で色空間の距離を求めるのだが、根号を外しても大小の比較はできる。
-				Array.Sort(aValue);
-				int iDistMin = aValue[(c < iPsiz2) ? 0 : c - iPsiz2];
+				int[] aSorted = (int[])aValue.Clone();
+				Array.Sort(aSorted);
+				int iDistMin = aSorted[(c < iPsiz2) ? 0 : c - iPsiz2];
 				for (int i = c-1; i >= 0; i--) {
 					if (aValue[i] >= iDistMin) oPixels.RemoveAt(i);
 				}
