@@ -27,7 +27,7 @@ namespace PlainDesktop {
 				return
 					rmv < RemoveDetect ? Remove(rmv) + "が要求されましたが既に" + Remove(RemoveDetect) + "が要求済みです。" :
 					RemoveDetect == rmv ? Remove(rmv) + "は既に要求済みです。" :
-					Remove(rmv) + "を要求しました。";
+					Remove(RemoveDetect = rmv) + "を要求しました。";
 			// Pending removals are applied first, so the emptiness check below sees the list as it
 			// stands after them.
 			RemoveLsDetectItem(false);
