@@ -135,9 +135,13 @@ class CWin {
 		bool	emptyTxt = string.IsNullOrEmpty(Text);
 		string	pnm = null;
 		// The process name is looked up when asked for, or as a fallback label when the title is
-		// empty. This throws if ProcessId no longer names a running process.
+		// empty. It stays null if ProcessId no longer names a running process.
 		if (strPnm || emptyTxt) {
-			using (System.Diagnostics.Process pr = System.Diagnostics.Process.GetProcessById((int)ProcessId))	pnm = pr.ProcessName;
+			try {
+				using (System.Diagnostics.Process pr = System.Diagnostics.Process.GetProcessById((int)ProcessId))	pnm = pr.ProcessName;
+				}
+			catch (ArgumentException) {}
+			catch (InvalidOperationException) {}
 			}
 		if (strPnm) {
 			Add(pnm);
