@@ -285,7 +285,7 @@ internal class CCommand
 			ECmd.PlainDt => CPlainDtParameter.Same((CPlainDtParameter)ap, (CPlainDtParameter)bp),
 			ECmd.CreateDt => CCreateDtParameter.Same((CCreateDtParameter)ap, (CCreateDtParameter)bp),
 			ECmd.RemoveDt => CRemoveDtParameter.Same((CRemoveDtParameter)ap, (CRemoveDtParameter)bp),
-			ECmd.SwitchDt => CSwitchDtParameter.Same((CSwitchDtParameter)ap, (CSwitchDtParameter)bp),
+			ECmd.SwitchDt or ECmd.SwitchDepend => CSwitchDtParameter.Same((CSwitchDtParameter)ap, (CSwitchDtParameter)bp),
 			ECmd.SwDtWinApp => (bool)ap == (bool)bp,
 			ECmd.PinApplication => CPinParameter.Same((CPinParameter)ap, (CPinParameter)bp),
 			ECmd.PinWindow => CPinParameter.Same((CPinParameter)ap, (CPinParameter)bp),
@@ -367,7 +367,7 @@ internal class CPanelParameter
 	/// <param name="b">Case: Panel parameter.</param>
 	internal static bool Same(CPanelParameter a, CPanelParameter b)
 		=> ReferenceEquals(a, b) ? true : a == null || b == null ? false :
-		a.State == b.State && a.Keep == b.Keep && a.LeaveClose == b.LeaveClose && a.Loc == b.Loc && a.X == b.X && a.Y == b.Y;
+		a.State == b.State && a.Keep == b.Keep && a.LeaveClose == b.LeaveClose && a.Loc == b.Loc && a.X == b.X && a.Y == b.Y && a.StgsMode == b.StgsMode;
 }
 
 /// <summary>Parameter for plain.Class.</summary>
