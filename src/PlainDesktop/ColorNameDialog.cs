@@ -158,8 +158,8 @@ namespace PlainDesktop {
 			int B = color.B;
 			double h1, s1, vv, h2, l;
 
-			Library.ConvertColor.HsvFromColor(color, out h1, out s1, out vv);
-			Library.ConvertColor.HslFromColor(color, out h1, out h2, out l);
+			Library.ConvertColor.HsvFromColor(color, out h1, out h2, out vv);
+			Library.ConvertColor.HslFromColor(color, out h1, out s1, out l);
 			bool HkNan = double.IsNaN(h1);
 			float brightness = Library.ConvertColor.PerceivedBrightness(color);
 
@@ -438,7 +438,7 @@ namespace PlainDesktop {
 				System.Windows.Forms.ListViewItem item2 = (System.Windows.Forms.ListViewItem)y;
 
 				int ret = 0;
-				if (col == 0 || col == 17) {
+				if (col == 0 || col == 19) {
 					ret = string.Compare(item1.SubItems[col].Text, item2.SubItems[col].Text);
 				} else {
 					CData data1 = dcDat[item1];
