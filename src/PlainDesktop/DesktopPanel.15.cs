@@ -251,9 +251,9 @@ namespace PlainDesktop
 		#endregion
 		void SystemEventsSessionEnding( object sender, Microsoft.Win32.SessionEndingEventArgs e )
 		{
-			// Logoff is cancelled here only so the form can close itself; CloseForm is set first
+			// Logoff is allowed to proceed while the form closes itself; CloseForm is set first
 			// so the closing path treats this as a real close.
-			e.Cancel = true;
+			e.Cancel = false;
 
 			Action ac = new Action( ( ) =>
 			  {
