@@ -526,6 +526,10 @@ namespace PlainDesktop
 						{
 							error = "キー操作編集用プロセスを起動できません。起動情報: " + error1 + "\r\n" + ex.Message;
 						}
+						if (error == null && editProc == null)
+						{
+							error = "キー操作編集用プロセスの終了を監視できません。起動情報: " + error1;
+						}
 
 						if (error == null)
 						{
