@@ -404,6 +404,8 @@ namespace PlainDesktop
                             e = "アイコン配置編集用プロセスを起動できません。起動情報: " + pii +
                                 "\r\n" + ex.Message;
                         }
+                        if (e == null && editIL.Process == null)
+                            e = "アイコン配置編集用プロセスの終了を監視できません。起動情報: " + pii;
                     }
 
                     if (e == null)
@@ -695,7 +697,7 @@ namespace PlainDesktop
                             HideMoveDtIcon();
                     }
                     else
-                        dt.IconImageSize = size;
+                        dt.IconImageSize = size = Math.Min(Math.Max(size, DtIcon.Minimum), DtIcon.Maximum);
                 }
             }
 
@@ -767,8 +769,7 @@ namespace PlainDesktop
                         {
                             CDesktopIcon svIcon = Array.Find(hideIconsSave,
                                 _i => _i.Name == icon.Name);
-                            if (svIcon != null)
-                                sh = svIcon.Hide;
+                            sh = svIcon != null ? svIcon.Hide : !hideAny;
                         }
 
                         HideDesktopIcon(icon, sh, shell ? curIcons : null);
