@@ -149,7 +149,12 @@ namespace PlainDesktop
                 tsmiMouse.Enabled = !isEditing && Stay.MouseCount() > 0;
             }
             else if (IsShowKeyCmd)
+            {
                 cms.Items.RemoveAt(1);
+                tsmiAdjust.DropDownItems.Insert(tsmiKeyCmdIndex, tsmiKeyCmd);
+                tsmiKeyCmdEnable.Visible = true;
+                tss20.Visible = true;
+            }
             // The hotkey and mouse items are hidden when another owner uses the tooltip menu.
             // tsmiHotKey is null until they are first created.
             if (tsmiHotKey != null)
