@@ -342,7 +342,7 @@ namespace PlainDesktop
       {
         GetIconDistance(null, null, out dx, out dy);
         if (lineup == EDtIconLineup.Naname)
-          sX = (icons[ascIcons[max]].X - oX) / (double)(icons[ascIcons[max]].Y - oY) * dy;
+          sX = icons[ascIcons[max]].Y == oY ? dx : (icons[ascIcons[max]].X - oX) / (double)(icons[ascIcons[max]].Y - oY) * dy;
 
         if (group)
         {

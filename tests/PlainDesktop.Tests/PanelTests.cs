@@ -565,6 +565,31 @@ namespace PlainDesktop.Tests
 			Done();
 		}
 
+		// D6: the button menu's 斜めに整列 lines up icons that all stand in one row: each a row lower,
+		// inside the working area.
+		[Fact]
+		public void LineupDiagonalFromOneRow()
+		{
+			var icon = DesktopPanel.DtIcon;
+			var row = new[] { 0, 1, 4 };
+			p.Ui(() => {
+				icon.SetPosition(1, 156, 2);
+				icon.Select(3, false);
+				foreach (int i in row) icon.Select(i, true);
+			});
+			OpenMenu(Get<ContextMenuStrip>("cmsButton"), Buttons[0].Button);
+			try {
+				Click(Get<ToolStripItem>("tsmiIconNaname"));
+				var wa = p.Ui(() => Screen.FromControl(Panel).WorkingArea);
+				var at = row.Select(i => p.Ui(() => icon.GetNameAndPosition(i))).ToList();
+				Assert.Equal(3, at.Select(a => a.Y).Distinct().Count());
+				Assert.All(at, a => Assert.True(wa.Contains(a.X, a.Y), a.Name + " " + a.X + "," + a.Y));
+			} finally {
+				p.Ui(() => { Get<ContextMenuStrip>("cmsButton").Close(); icon.Select(-1, false); icon.Select(3, true); });
+			}
+			Done();
+		}
+
 		// D6: a size of the icon size menu that is one of Explorer's own, with the size item of
 		// アイコン表示操作 on: the icons hidden while Explorer's sizes are measured are shown again.
 		[Fact]
