@@ -352,9 +352,8 @@ private void SetLvHkMsItems()
     var ms = m.Clone();
     string arg = m.Arg;
     var index  = arg.IndexOf(' ');
-    // Cuts the mouse argument before the first space and also drops the character just before that
-    // space.
-    if (index != -1) arg = arg.Substring(0, index - 1);
+    // Cuts the mouse argument before the first space.
+    if (index != -1) arg = arg.Substring(0, index);
     AddItemAndSelectIf(ms, arg);
   }
 
