@@ -1250,7 +1250,7 @@ namespace PlainDesktop {
                     bt = btViews[i];
                 }
 
-                bt.Visible = i < IDB.Number;
+                bt.Visible = i < IDB.Number && bt.Tag != null;
 
                 if (i < IDB.Number) {
                     bt.Size = size;

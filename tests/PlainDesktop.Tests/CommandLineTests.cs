@@ -399,6 +399,11 @@ namespace PlainDesktop.Tests
 			var before = Program.DesktopColor;
 			try {
 				Assert.True(App.Modal(() => Program.DoCommand(ECmd.SelectImage), f => f is ImageDialog, f => {
+					// A margin entered in the menu lays the thumbnails out again: one without an image
+					// stays hidden, so it can't be clicked.
+					var tb = App.F<ToolStripTextBox>(f, "tsTbButtonMargin");
+					foreach (var m in new[] { "x 2", "x 1" }) { tb.Text = m; App.Call(tb, "OnKeyPress", new KeyPressEventArgs('\r')); }
+					Assert.All(App.F<System.Collections.Generic.List<ButtonA>>(f, "btViews"), b => Assert.True(b.Tag != null || !b.Visible));
 					App.F<ComboBox>(f, "cbPath").Text = file;
 					App.F<RadioButton>(f, "rbTile").Checked = true;
 					App.F<Button>(f, "btOK").PerformClick();
