@@ -2175,7 +2175,8 @@ namespace PlainDesktop
             try
             {
                 using (var fs = new FileStream(vii.File, FileMode.Open, FileAccess.Read))
-                    bmp = new Bitmap(fs); // Bitmapクラスで画像を作成
+                using (var src = new Bitmap(fs)) // Bitmapクラスで画像を作成
+                    bmp = new Bitmap(src);
                 vii.Width = bmp.Width; vii.Height = bmp.Height;
                 // The shorter side is scaled down to sizeMin; images already smaller are kept full
                 // size. For example 4000x3000 with a size of 100 gives 133x100.
@@ -2407,9 +2408,9 @@ namespace PlainDesktop
             // カスタム色追加
             int count = Math.Min(paletteW10.Length, 16); // CustomColors は 16 色まで
             int[] aColorNum = new Int32[count];
-            // The palette values are ARGB but CustomColors expects plain RGB, so the alpha byte is
-            // removed.
-            for (int i = 0; i < count; i++) aColorNum[i] = paletteW10[i] & 0xFFFFFF; // 透明値対策
+            // The palette values are ARGB but CustomColors expects Win32 colour values (BGR with no
+            // alpha), so each value is converted.
+            for (int i = 0; i < count; i++) aColorNum[i] = ColorTranslator.ToWin32(Color.FromArgb(paletteW10[i])); // 透明値対策
             cd.CustomColors = aColorNum;
             cd.FullOpen = true;
             return cd;
