@@ -190,7 +190,7 @@ namespace PlainDesktop.Tests
 
 		void AddSetting() => MouseUp(Get<ButtonA>("BtCreate"), MouseButtons.Middle);
 
-		// D1: -panel opens the panel with its state, mode, keep and leave.
+		// -panel opens the panel with its state, mode, keep and leave.
 		[Fact]
 		public void PanelOpens()
 		{
@@ -216,7 +216,7 @@ namespace PlainDesktop.Tests
 				new object[] { pp.State, pp.StgsMode, pp.Keep, pp.LeaveClose, pp.Loc });
 		}
 
-		// D2: a left click on a desktop(-setting) button applies that setting's background; a middle
+		// A left click on a desktop(-setting) button applies that setting's background; a middle
 		// click removes the setting after asking.
 		[Fact]
 		public void DesktopButtons()
@@ -238,7 +238,7 @@ namespace PlainDesktop.Tests
 			Assert.Equal(new[] { "デスクトップ設定 2 を削除します。" }, Done());
 		}
 
-		// D3: the toolbar's ☐ adds a desktop setting and switches to it, ☒ removes the current one.
+		// The toolbar's ☐ adds a desktop setting and switches to it, ☒ removes the current one.
 		[Fact]
 		public void ToolbarCreateRemove()
 		{
@@ -256,7 +256,7 @@ namespace PlainDesktop.Tests
 			Assert.Equal(2, Done().Count);
 		}
 
-		// D4: the button menu names its desktop setting, and resets the name.
+		// The button menu names its desktop setting, and resets the name.
 		[Fact]
 		public void ButtonMenuName()
 		{
@@ -274,7 +274,7 @@ namespace PlainDesktop.Tests
 			Done();
 		}
 
-		// D5: with 色を画像として設定する a desktop setting's colour becomes a 1×1 image wallpaper
+		// With 色を画像として設定する a desktop setting's colour becomes a 1×1 image wallpaper
 		// in the data folder's color folder, and still reads back as that colour.
 		[Fact]
 		public void ColorAsImage()
@@ -298,7 +298,7 @@ namespace PlainDesktop.Tests
 			Done();
 		}
 
-		// D6: S+Home keeps the icon layout in the current desktop setting; the button menu's
+		// S+Home keeps the icon layout in the current desktop setting; the button menu's
 		// 記憶に戻す puts a moved icon back.
 		[Fact]
 		public void IconLayoutKept()
@@ -317,7 +317,7 @@ namespace PlainDesktop.Tests
 			Done();
 		}
 
-		// D7: My Desktop in the desktop-settings mode: add a setting, move it up, reset to the current.
+		// My Desktop in the desktop-settings mode: add a setting, move it up, reset to the current.
 		[Fact]
 		public void MyDesktopMenu()
 		{
@@ -337,7 +337,7 @@ namespace PlainDesktop.Tests
 			Assert.Single(Done(), t => t.StartsWith("マイ・デスクトップ 1 の内容をリセットします。"));
 		}
 
-		// D8: the panel's maximum width is read from its box on Enter; a value out of range is refused.
+		// The panel's maximum width is read from its box on Enter; a value out of range is refused.
 		[Fact]
 		public void WidthMax()
 		{
@@ -354,7 +354,7 @@ namespace PlainDesktop.Tests
 			Done();
 		}
 
-		// D9: keys run their commands (K: 表示したまま切替, O: 画像フォルダを開く, S+L: 色名で選択); an
+		// Keys run their commands (K: 表示したまま切替, O: 画像フォルダを開く, S+L: 色名で選択); an
 		// unknown key is told in the tooltip once 無効なキーが押されたら表示する is on.
 		[Fact]
 		public void KeyCommands()
@@ -389,7 +389,7 @@ namespace PlainDesktop.Tests
 			Assert.Equal(new[] { "ColorNameDialog" }, Done());
 		}
 
-		// D8: その他 > 設定 reads every text box of its menu, the tooltip's path length among them.
+		// その他 > 設定 reads every text box of its menu, the tooltip's path length among them.
 		[Fact]
 		public void OtherSettingsRead()
 		{
@@ -409,7 +409,7 @@ namespace PlainDesktop.Tests
 			return false;
 		}
 
-		// D9: キー操作を編集 writes KeyCommand.txt and opens it in Notepad (the stand-in's leaves it
+		// キー操作を編集 writes KeyCommand.txt and opens it in Notepad (the stand-in's leaves it
 		// as it is); when the editor ends, the file is read back, the keys stay and the file goes.
 		[Fact]
 		public void KeyCommandEdit()
@@ -425,7 +425,7 @@ namespace PlainDesktop.Tests
 			Done();
 		}
 
-		// D6: the button menu's アイコン配置を編集 writes DesktopIconLayout.txt and opens it in
+		// The button menu's アイコン配置を編集 writes DesktopIconLayout.txt and opens it in
 		// Notepad; when the editor ends unchanged, the kept layout stays and the file goes.
 		[Fact]
 		public void IconLayoutEdit()
@@ -464,7 +464,7 @@ namespace PlainDesktop.Tests
 			Done();
 		}
 
-		// D10: a wallpaper set outside the panel is recorded in the current desktop setting, once the
+		// A wallpaper set outside the panel is recorded in the current desktop setting, once the
 		// registry watcher tells the panel.
 		[Fact]
 		public void OutsideWallpaperRecorded()
@@ -483,7 +483,7 @@ namespace PlainDesktop.Tests
 			Done();
 		}
 
-		// D10: another program's -color reaches the panel through the registry watcher: the current
+		// Another program's -color reaches the panel through the registry watcher: the current
 		// desktop setting keeps the colour, which GetSysColor reads here too.
 		[Fact]
 		public void OutsideColorRecorded()
@@ -523,7 +523,7 @@ namespace PlainDesktop.Tests
 			finally { p.Ui(() => DesktopPanel.DtIcon.ExtendedListViewStyle &= ~(int)NativeMethods.LVS_EX_SNAPTOGRID); p.Answer = DialogResult.OK; }
 		}
 
-		// C1: -moveicon moves the selected icons by the icon image size, +moveicon by one pixel;
+		// -moveicon moves the selected icons by the icon image size, +moveicon by one pixel;
 		// キャンセル in the snap to grid box moves nothing.
 		[Fact]
 		public void MoveIcon()
@@ -541,7 +541,7 @@ namespace PlainDesktop.Tests
 			Done();
 		}
 
-		// C2: -fiticon moves the selected icons onto the grid; a second time they are on it already;
+		// -fiticon moves the selected icons onto the grid; a second time they are on it already;
 		// Back (整列等を戻す) puts them where they were. キャンセル in the snap to grid box moves nothing.
 		[Fact]
 		public void FitIcon()
@@ -565,7 +565,7 @@ namespace PlainDesktop.Tests
 			Done();
 		}
 
-		// D6: the button menu's 斜めに整列 lines up icons that all stand in one row: each a row lower,
+		// The button menu's 斜めに整列 lines up icons that all stand in one row: each a row lower,
 		// inside the working area.
 		[Fact]
 		public void LineupDiagonalFromOneRow()
@@ -590,7 +590,7 @@ namespace PlainDesktop.Tests
 			Done();
 		}
 
-		// D6: a size of the icon size menu that is one of Explorer's own, with the size item of
+		// A size of the icon size menu that is one of Explorer's own, with the size item of
 		// アイコン表示操作 on: the icons hidden while Explorer's sizes are measured are shown again.
 		[Fact]
 		public void IconSizeShowsIcons()
@@ -621,7 +621,7 @@ namespace PlainDesktop.Tests
 			Assert.Equal("-fi に続く合わせる格子の位置が不正です。値: middle", Program.ErMsg);
 		}
 
-		// A5: with a panel, 単色・画像切替 goes from the plain colour to the last image and back.
+		// With a panel, 単色・画像切替 goes from the plain colour to the last image and back.
 		[Fact]
 		public void SwitchColorImage()
 		{
@@ -639,7 +639,7 @@ namespace PlainDesktop.Tests
 			Done();
 		}
 
-		// A7: -icon with a panel hides and shows the desktop icons.
+		// -icon with a panel hides and shows the desktop icons.
 		[Fact]
 		public void IconCommand()
 		{
@@ -652,7 +652,7 @@ namespace PlainDesktop.Tests
 			Done();
 		}
 
-		// H5: the panel writes its settings file in the format the Main file has (binary or XML),
+		// The panel writes its settings file in the format the Main file has (binary or XML),
 		// and drops the other.
 		[Fact]
 		public void SettingsFileFormats()
@@ -681,7 +681,7 @@ namespace PlainDesktop.Tests
 	/// <summary>The panel started as a program.</summary>
 	public class PanelProcessTests
 	{
-		// D1, H5: -panel toggle opens the panel, which reads the Panel file at its start (here XML: its
+		// -panel toggle opens the panel, which reads the Panel file at its start (here XML: its
 		// caption is the desktop setting's name, its background transparent), closes on Escape, and
 		// writes the file at exit (binary: the format of the Main file, which a fresh start lacks).
 		[Fact]
@@ -719,7 +719,7 @@ namespace PlainDesktop.Tests
 			Assert.NotNull(o.Date);
 		}
 
-		// D10: when Explorer ends, Windows (the stand-in) starts it again, and the panel restarts the
+		// When Explorer ends, Windows (the stand-in) starts it again, and the panel restarts the
 		// program with its arguments once the new desktop is there: the program ends with 0 and a new
 		// one opens the panel.
 		[Fact]
@@ -787,7 +787,7 @@ namespace PlainDesktop.Tests
 			}
 		}
 
-		// C1, C2 without a panel: an error (the message box is off with -error).
+		// -moveicon and -fiticon without a panel: an error (the message box is off with -error).
 		[Theory]
 		[InlineData("-moveicon", "up")]
 		[InlineData("-fiticon", "near")]
