@@ -183,7 +183,7 @@ internal partial class DesktopPanel : Form {
         BtAutoDt.ContextMenuStrip = cmsBtAutoDt;
         BtKeep.ContextMenuStrip = cmsBtKeep;
         BtMinimize.ContextMenuStrip = cmsBtKeep;
-        SetColorToolbarAndBttons();
+        SetColorToolbarAndButtons();
     }
 
     void BtMinimizeMouseUp(object? sender, MouseEventArgs e) {
@@ -312,7 +312,7 @@ internal partial class DesktopPanel : Form {
             oSave.BtKeepTopMost = !oSave.BtKeepTopMost;
         } else if(item == tsmiTransparentToolbar) {
             oSave.TransparentToolbar = !oSave.TransparentToolbar;
-            SetColorToolbarAndBttons();
+            SetColorToolbarAndButtons();
         } else if(item == tsmiSlideShow) {
             oSave.SlideShow = !oSave.SlideShow;
         } else if(item == tsmiBtArrange) {

@@ -502,7 +502,7 @@ namespace PlainDesktop
 		{
 			activated = true;
 
-			SetColorToolbarAndBttons();
+			SetColorToolbarAndButtons();
 			if (oSave.ShowToolbar == EShowTbar.Active || oSave.ShowToolbar == EShowTbar.MouseOrActive)
 			{
 				RequestShowToolbar(true);
@@ -513,7 +513,7 @@ namespace PlainDesktop
 		{
 			activated = false;
 
-			SetColorToolbarAndBttons();
+			SetColorToolbarAndButtons();
 			if (oSave.ShowToolbar == EShowTbar.Active || oSave.ShowToolbar == EShowTbar.MouseOrActive)
 			{
 				RequestShowToolbar(false);

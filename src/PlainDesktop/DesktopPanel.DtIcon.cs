@@ -388,7 +388,7 @@ namespace PlainDesktop
       var DoLineup = new dlgLineup(
         delegate (bool test)//bool=Check Only
         {
-          bool okLineup = false;
+          bool outArea = false;
           int xcp = oX;
           int ycp = oY;
 
@@ -484,13 +484,12 @@ namespace PlainDesktop
               }
             }
 
-            // okLineup, despite its name, records that some slot lies off-screen. The return value
-            // inverts it, so true means every slot fits.
-            if (!okLineup)
+            // The return value inverts outArea, so true means every slot fits.
+            if (!outArea)
             {
               int x = xcp + hX;
               int y = ycp + hY;
-              okLineup = x < wa.Left || x + iW > wa.Right || y < wa.Top || y + iH > wa.Bottom;
+              outArea = x < wa.Left || x + iW > wa.Right || y < wa.Top || y + iH > wa.Bottom;
             }
 
             if (!test)
@@ -507,7 +506,7 @@ namespace PlainDesktop
               }
             }
           }
-          return !okLineup;
+          return !outArea;
         }
       );
 

@@ -234,13 +234,13 @@ namespace PlainDesktop {
 				update = true;
 				BackColor = cvn;
 
-				SetColorToolbarAndBttons();
+				SetColorToolbarAndButtons();
 
 				break;
 			case 2:
 				oSave.ToolBarColorActive = prev;
 
-				SetColorToolbarAndBttons();
+				SetColorToolbarAndButtons();
 				break;
 			case 3:
 				oSave.BtColorBack = prev;

@@ -414,7 +414,7 @@ namespace PlainDesktop
                         // the handler can show dialogs and touch the UI; EnableRaisingEvents is
                         // set last, after the handler is attached.
                         editIL.Process.SynchronizingObject = DtPanel;
-                        editIL.Process.Exited += new EventHandler(EditIconLayoutProccessExited);
+                        editIL.Process.Exited += new EventHandler(EditIconLayoutProcessExited);
                         editIL.Process.EnableRaisingEvents = true;
                     }
                 }
@@ -426,7 +426,7 @@ namespace PlainDesktop
             return e == null;
         }
 
-        void EditIconLayoutProccessExited(object sender, EventArgs e)
+        void EditIconLayoutProcessExited(object sender, EventArgs e)
         {
             // The exit code is read before the process object is disposed, and the field is
             // cleared so a later edit starts a fresh process.

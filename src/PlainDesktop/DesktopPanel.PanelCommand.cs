@@ -176,7 +176,7 @@ partial class DesktopPanel: Form
 		return true;
 	}
 
-	void SetColorToolbarAndBttons()
+	void SetColorToolbarAndButtons()
 	{
 		Color bc;
 		if (activated) {
@@ -776,7 +776,7 @@ partial class DesktopPanel: Form
 		if (oSave.TransparentToolbar) {
 			oSave.TransparentToolbar = false;
 			SetToolStripItem(tsmiTransparentToolbar);
-			SetColorToolbarAndBttons();
+			SetColorToolbarAndButtons();
 		}
 		if (oSave.ToolBtText != ToolBtTextDefault) {
 			oSave.ToolBtText = ToolBtTextDefault;

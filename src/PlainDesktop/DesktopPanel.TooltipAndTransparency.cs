@@ -704,7 +704,7 @@ namespace PlainDesktop
                 BackColor = Color.FromArgb(oSave.BackColor);
                 TransparencyKey = Color.Empty;
             }
-            SetColorToolbarAndBttons();
+            SetColorToolbarAndButtons();
             // A null restart means ask the user; true or false is taken as given.
             if (transp && restart == null)
             {
@@ -846,7 +846,7 @@ namespace PlainDesktop
                 {
                     UpdateBackColorTransp();
                     if (!activated)
-                        SetColorToolbarAndBttons();
+                        SetColorToolbarAndButtons();
                 }
             }
         }

@@ -50,7 +50,7 @@ namespace PlainDesktop {
             } else if (item == tsTbButtonSize) {
                 ReadAndSetViewButtonSize();
             } else if (item == tsTbButtonMargin) {
-                ReadViewButtomMargin();
+                ReadViewButtonMargin();
             } else if (item == tsTbViewSize) {
                 ReadAndSetViewSize();
             } else if (Program.develop) {

@@ -991,7 +991,7 @@ namespace PlainDesktop {
             } else if (item == tsmiSet) {
                 ReadViewButtonNumber();
                 ReadAndSetViewButtonSize();
-                ReadViewButtomMargin();
+                ReadViewButtonMargin();
                 ReadAndSetViewSize();
             } else if (Program.develop) {
                 contextMenuStrip.Close();
@@ -1209,7 +1209,7 @@ namespace PlainDesktop {
             return error == null;
         }
 
-        private bool ReadViewButtomMargin() {
+        private bool ReadViewButtonMargin() {
             ToolStripTextBox tstb = tsTbButtonMargin;
             string[] split = tstb.Text.Split(new char[] { ' ', '　' }, 2);
 
