@@ -326,7 +326,7 @@ internal partial class AutoDesktop
                 else
                 {
                     // Combo items 1 to 4 show the same colour in each notation; index is the enum
-                    // value minus 1, so EColorType is assumed to run Hexdecimal..Decimal as 1..4.
+                    // value minus 1, as EColorType runs Hexdecimal..Decimal as 2..5.
                     for (EColorType i = EColorType.Hexdecimal; i <= EColorType.Decimal; i++)
                     {
                         CmMatchColor.Items[(int)i - 1] = MatchColorStr(i, ci);
