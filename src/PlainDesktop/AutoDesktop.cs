@@ -434,7 +434,7 @@ namespace PlainDesktop
 			{
 				Hide();
 				TipA.HideAndCancel();
-				cmdBusy[23] = false;
+				cmdBusy[(int)ECmd.AutoStgs] = false;
 				e.Cancel = true;
 			}
 		}

@@ -494,7 +494,7 @@ namespace PlainDesktop {
 		static int locationX = short.MinValue;
 		private void NameDialog_FormClosing(object sender, FormClosingEventArgs e) {
 			lock (Program.oBusyLock) {
-				Program.cmdBusy[6] = false;
+				Program.cmdBusy[(int)ECmd.SelectColor] = false;
 			}
 			// モーダルは閉じても隠れるだけ。Mono は閉じた時にだけ ShowDialog で無効にしたフォームを戻す。
 			if (e.CloseReason == CloseReason.UserClosing && !Modal) {
@@ -560,7 +560,7 @@ namespace PlainDesktop {
 		internal new void Hide() {
 			base.Hide();
 			lock (Program.oBusyLock) {
-				Program.cmdBusy[6] = false;
+				Program.cmdBusy[(int)ECmd.SelectColor] = false;
 			}
 		}
 		internal void UpdateSystemColors() {

@@ -532,7 +532,7 @@ namespace PlainDesktop
 			Program.CloseAllContextMenuStrip();
 			lock (Program.oBusyLock)
 			{
-				Program.cmdBusy[22] = false;
+				Program.cmdBusy[(int)ECmd.Panel] = false;
 			}
 			// In stay mode a user close just hides the panel unless the leave action is Exit or a
 			// real close was requested.

@@ -136,7 +136,7 @@ namespace PlainDesktop
                     tsmiMouse = new ToolStripMenuItem($"マウス操作を有効にする{(hasKey ? " (&M)" : null)}");
                     cms.Items.AddRange(new ToolStripItem[] { Tss0, TsmiHotKeyMouse, TsmiWithOffHkMs, tsmiHotKey, tsmiMouse });
                 }
-                TsmiHotKeyMouse.CheckState = Program.cmdBusy[25] ? CheckState.Checked : CheckState.Unchecked;
+                TsmiHotKeyMouse.CheckState = Program.cmdBusy[(int)ECmd.HotkeyMouse] ? CheckState.Checked : CheckState.Unchecked;
                 var oTray = Stay.oSave;
                 tsmiHotKey.Checked = oTray != null && !oTray.DisableHotKey;
                 tsmiMouse.Checked = oTray != null && !oTray.DisableMouse;

@@ -163,7 +163,7 @@ private void FmHotKeyMouseFormClosing(object sender, FormClosingEventArgs e)
     // ユーザーが閉じた時は、破棄せずに隠す。
     Hide();
 
-    Program.cmdBusy[25] = false;
+    Program.cmdBusy[(int)ECmd.HotkeyMouse] = false;
     if (Stay.DtPanel != null) {
       Stay.hotKeyList = null;
       Stay.DtPanel.SetTipKeyCmd();

@@ -153,7 +153,7 @@ namespace PlainDesktop {
 		// The flag is shared and is locked on the same list object that other users lock. It is
 		// cleared only in standalone mode.
 		lock(Program.cmdBusy) {
-			Program.cmdBusy[12]=false;
+			Program.cmdBusy[(int)ECmd.KeyCode]=false;
 		}
 		// In standalone mode a user close only hides the form, so the single instance stays alive
 		// for the next Show.
