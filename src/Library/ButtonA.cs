@@ -287,10 +287,9 @@ namespace Library {
 					int n = 0, r = 0, g = 0, b = 0;
 					// The loop averages the bitmap pixels under the text area. The average becomes
 					// BackColor, which also picks the edge color and the contrasting text color
-					// for this image. The bounds come from the text size and padding and are not
-					// clipped to the bitmap. Text larger than the button, or an empty area (n =
-					// 0), makes this throw.
-					int L = (int)x, R = L + (int)_TextSize.Width, U = (int)y, D = U + (int)_TextSize.Height;
+					// for this image. The bounds come from the text size and padding, clipped to
+					// the bitmap. An empty area (n = 0) leaves BackColor as it was.
+					int L = Math.Max((int)x, 0), R = Math.Min((int)x + (int)_TextSize.Width, Bmp.Width), U = Math.Max((int)y, 0), D = Math.Min((int)y + (int)_TextSize.Height, Bmp.Height);
 					for (int i = L; i < R; i++) {
 						for (int j = U; j < D; j++) {
 							Color cl = Bmp.GetPixel(i, j);
@@ -300,7 +299,7 @@ namespace Library {
 							n++;
 						}
 					}
-					BackColor = Color.FromArgb(r / n, g / n, b / n);
+					if (n > 0) BackColor = Color.FromArgb(r / n, g / n, b / n);
 				}
 				/*ボタン上にマウスがある時の画像生成。*/
 				if (_Enter && BmpEnter == null) {
@@ -359,12 +358,12 @@ namespace Library {
 				gr.DrawString(_Text, Font, _Enabled ? brFore : SystemBrushes.ControlDark, x, y, strFormat);
 			}
 		}
-		internal new void Dispose() {
-			base.Dispose();
+		protected override void Dispose(bool disposing) {
+			base.Dispose(disposing);
 			// Reverse order would be unsafe to change: base.Dispose runs first, then the GDI
 			// objects owned by this button are released. Shared system brushes are not in the
 			// list.
-			foreach (IDisposable c in new IDisposable[] { strFormat, brFore, brBack, brEnter, graphics, Bmp, BmpEnter }) {
+			if (disposing) foreach (IDisposable c in new IDisposable[] { strFormat, brFore, brBack, brEnter, graphics, Bmp, BmpEnter }) {
 				if (c != null) c.Dispose();
 			}
 		}
@@ -404,7 +403,7 @@ namespace Library {
 					if (edge.Edge != ETextEdge.FourCorners) break;
 				}
 				gr.InterpolationMode = InterpolationMode.HighQualityBicubic;
-				gr.DrawImage(bmpTextEdge, 0, 0);
+				gr.DrawImage(bmpTextEdge, 0, 0, size.Width, size.Height);
 			}
 		}
 		/**<summary>表示テキストのサイズを更新する。</summary>*/

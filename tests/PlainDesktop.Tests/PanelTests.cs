@@ -337,6 +337,57 @@ namespace PlainDesktop.Tests
 			Assert.Single(Done(), t => t.StartsWith("マイ・デスクトップ 1 の内容をリセットします。"));
 		}
 
+		// A button with a background image paints its name, with the text edge on, though the name
+		// is wider than the panel: the edge lies under the name. Closing a window releases the
+		// bitmaps of its buttons.
+		[Fact]
+		public void ImageButtonPaints()
+		{
+			var bt = Buttons[0].Button;
+			var bc = App.F<DesktopPanel.CBtConfig>(typeof(DesktopPanel), "BtConfig");
+			var keep = (My.Dts[0].View, My.Dts[0].Name, bc.TextEdge);
+			void Edge(bool on) { if (bc.TextEdge != on) Click(Get<ToolStripItem>("tsmiBtTextEdge")); }
+			Bitmap Paint(string name) {
+				My.Dts[0].Name = name;
+				return p.Ui(() => {
+					Panel.UpdateDesktopPanel();
+					var b = new Bitmap(bt.Width, bt.Height);
+					using (var g = Graphics.FromImage(b)) App.Call(bt, "OnPaint", new PaintEventArgs(g, bt.ClientRectangle));
+					return b;
+				});
+			}
+			try {
+				Edge(true);
+				My.Dts[0].View = new CImage { File = p.Image, Style = "10", Tile = "0" };
+				Paint(new string('W', 400)).Dispose();
+				using (var edge = Paint("WWWW")) {
+					Edge(false);
+					using (var plain = Paint("WWWW")) {
+						int right = 0;
+						for (int x = edge.Width / 2; x < edge.Width; x++)
+							for (int y = 0; y < edge.Height; y++)
+								if (edge.GetPixel(x, y) != plain.GetPixel(x, y)) right++;
+						Assert.True(right > 0, "no edge in the button's right half");
+					}
+				}
+				var bmp = p.Ui(() => {
+					using (var f = new Form()) {
+						var other = new ButtonA { Image = new Bitmap(p.Image), Text = "1" };
+						f.Controls.Add(other);
+						using (var b = new Bitmap(20, 20)) using (var g = Graphics.FromImage(b))
+							App.Call(other, "OnPaint", new PaintEventArgs(g, new Rectangle(0, 0, 20, 20)));
+						return App.F<Bitmap>(other, "Bmp");
+					}
+				});
+				Assert.Throws<ArgumentException>(() => bmp.Width);
+			} finally {
+				Edge(keep.TextEdge);
+				(My.Dts[0].View, My.Dts[0].Name) = (keep.View, keep.Name);
+				p.Ui(() => Panel.UpdateDesktopPanel());
+			}
+			Done();
+		}
+
 		// The panel's maximum width is read from its box on Enter; a value out of range is refused.
 		[Fact]
 		public void WidthMax()
