@@ -163,9 +163,9 @@ namespace PlainDesktop
             // Note. 以下は MyDtAddCurrentDtIf() の effective は MyDtItem.Dts == null のとき
             if (oSave.DtStgsMode)
             {
-                // In settings mode the saved current desktop takes the live view and icons, so
-                // this assumes the new bank's item and its Dts are not null.
-                var d = MyDtItem.Dts[MyDtItem.CurrentIndex];
+                // In settings mode the saved current desktop takes the live view and icons. A bank
+                // not registered has none; MyDtAddCurrentDtIf then adds the current desktop.
+                var d = IsRegistedMyDtItem() ? MyDtItem.Dts[MyDtItem.CurrentIndex] : null;
                 if (d != null)
                 {
                     d.View = CurrentDesktopView(true, false);

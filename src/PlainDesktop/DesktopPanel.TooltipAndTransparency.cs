@@ -229,7 +229,7 @@ namespace PlainDesktop
                         dt.ShowIcon == cur.ShowIcon &&
                         dt.IconImageSize == cur.IconImageSize &&
                         dt.IconNameRight == cur.IconNameRight &&
-                        dt.Icons.Length == cur.Icons.Length)
+                        dt.Icons != null && dt.Icons.Length == cur.Icons.Length)
                     {
                         int i;
                         for (i = 0; i < dt.Icons.Length; i++)

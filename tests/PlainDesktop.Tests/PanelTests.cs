@@ -337,6 +337,42 @@ namespace PlainDesktop.Tests
 			Assert.Single(Done(), t => t.StartsWith("マイ・デスクトップ 1 の内容をリセットします。"));
 		}
 
+		// A second bank, never registered, starts from the current desktop; back in it, the
+		// current desktop is found among its settings though another one kept no icons.
+		[Fact]
+		public void MyDesktopBanks()
+		{
+			var menu = Get<ContextMenuStrip>("cmsBtMyDt");
+			var tb = Get<ToolStripTextBox>("tsTbMyDtBankSize");
+			void Bank(int i) {
+				p.Ui(() => menu.Show(Panel, new Point(2, 2)));
+				try { Click(Get<ToolStripMenuItem>("tsmiMyDtBank").DropDownItems[i]); }
+				finally { p.Ui(() => menu.Close()); }
+			}
+			var first = My;
+			p.Ui(() => { tb.Text = "2"; App.Call(tb, "OnKeyPress", new KeyPressEventArgs('\r')); });
+			try {
+				Bank(1);
+				Assert.NotSame(first, My);
+				Assert.Single(My.Dts);
+				var second = My;
+				var noIcons = (DesktopPanel.CDesktop)p.Ui(() => App.Call(Panel, "NewCurrentDesktop"));
+				noIcons.Icons = null;
+				second.Dts = new[] { noIcons, second.Dts[0] };
+				second.CurrentIndex = 1;
+				Bank(0);
+				Bank(1);
+				Assert.Equal(1, My.CurrentIndex);
+			} finally {
+				Bank(0);
+				p.Ui(() => { tb.Text = "1"; App.Call(tb, "OnKeyPress", new KeyPressEventArgs('\r')); });
+				p.Ui(() => Panel.UpdateDesktopPanel());
+			}
+			Assert.Same(first, My);
+			Assert.Equal(1, Save.MyDesktop.BankSize);
+			Done();
+		}
+
 		// A button with a background image paints its name, with the text edge on, though the name
 		// is wider than the panel: the edge lies under the name. Closing a window releases the
 		// bitmaps of its buttons.
