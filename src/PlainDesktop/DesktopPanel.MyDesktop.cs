@@ -124,7 +124,7 @@ namespace PlainDesktop
             else if (tsi == tsmiMyDtRevert)
             {
                 var mydt = oSave.MyDesktop.Revert;
-                ApplyMyDesktopCurrent(mydt, IsFlag(modKs, Keys.Shift));
+                if (!ApplyMyDesktopCurrent(mydt, IsFlag(modKs, Keys.Shift))) return;
                 // Revert first applies the saved set over the current desktops, then removes from
                 // the end any desktops beyond the saved count, so the count matches the saved
                 // state again.
@@ -444,7 +444,7 @@ namespace PlainDesktop
             if (!notifNoUse) Program.VDNotificationResume();
         }
 
-        private void ApplyMyDesktopCurrent(CMyDesktopItem item, bool showForce)
+        private bool ApplyMyDesktopCurrent(CMyDesktopItem item, bool showForce)
         {
             if (oSave.MyDesktop.ShowApply | showForce)
             {
@@ -467,7 +467,7 @@ namespace PlainDesktop
                     case DialogResult.No:
                         oSave.MyDesktop.ShowApply = false;
                         break;
-                    default: return;
+                    default: return false;
                 }
             }
 
@@ -538,6 +538,7 @@ namespace PlainDesktop
             if (!notifNoUse) Program.VDNotificationResume();
             SetTaskbarText();
             Program.SetAppIcon();
+            return true;
         }
         private void ApplyMyDesktopDefaultView(CMyDesktopItem item)
         {
