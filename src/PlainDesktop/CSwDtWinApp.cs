@@ -57,6 +57,7 @@ namespace PlainDesktop {
 
             _ = GetWindowText(hWnd, strBuilder, 42);
             objText = strBuilder.ToString().LimitWidth(ciTextMax, "…");
+            hdrProc = null;
             hdrTitle = String.IsNullOrEmpty(objText) ? HdrProc() : objText;
             hdrProc = Program.oSave.SwDtWinAppProc ? HdrProc() : null;
             hdrSwitched = false;
@@ -318,7 +319,6 @@ namespace PlainDesktop {
             return hdrProc;
         }
         static void SetTsmiHeaderText() {
-            if (String.IsNullOrEmpty(objText)) return;
             tsmiHeader.Text = (Program.oSave.SwDtWinAppProc ^ hdrSwitched) ? HdrProc() : hdrTitle;
         }
     }
