@@ -636,9 +636,9 @@ namespace PlainDesktop {
 			AutoDesktop.BalloonTipClicked(sender);
 		}
 		private void SystemEventsSessionEnding(object sender, SessionEndingEventArgs e) {
-			// Ending is cancelled and the app closes itself on the UI thread so it can save and
-			// unhook first.
-			e.Cancel = true; var close = new Action(Close);
+			// Ending goes on, and the app closes itself on the UI thread so it can save and unhook
+			// first.
+			e.Cancel = false; var close = new Action(Close);
 			if(InvokeRequired) { Invoke(close); } else { close(); }
 		}
 		// 遅延中(or タイマ発動中)に検出したら、遅延も繰返しも、構わずやり直す
