@@ -12,6 +12,8 @@
 #define _GNU_SOURCE
 #include "win32.h"
 #include <X11/Xlib.h>
+#include <xcb/xcb.h>
+#include <dlfcn.h>
 #include <X11/extensions/XInput2.h>
 #include <poll.h>
 #include <pthread.h>
@@ -219,4 +221,21 @@ void x_post(HANDLE hwnd, uint32_t msg, uintptr_t w, intptr_t l)
 	if (dpy && nposts < 64) posts[nposts++] = (typeof(posts[0])){ hwnd, msg, w, l };
 	unlock();
 	nudge();
+}
+
+/* Xvfb now and then closes a new connection at once while other clients connect and disconnect
+   (seen here: about 1 in 1000 under such traffic). Mono's X11 driver then cannot open the display
+   and the program ends at its start; on Windows the desktop is always there. So every connection
+   of this process (Mono's, libgdiplus's, this library's) that fails so is made again. */
+API xcb_connection_t *xcb_connect(const char *name, int *screen)
+{
+	static xcb_connection_t *(*next)(const char *, int *);
+	if (!next) next = (xcb_connection_t *(*)(const char *, int *))dlsym(RTLD_NEXT, "xcb_connect");
+	xcb_connection_t *c = next(name, screen);
+	for (int i = 0; i < 10 && xcb_connection_has_error(c) == XCB_CONN_ERROR; i++) {
+		xcb_disconnect(c);
+		usleep(20000);
+		c = next(name, screen);
+	}
+	return c;
 }
