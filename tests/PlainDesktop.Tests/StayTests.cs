@@ -122,7 +122,7 @@ namespace PlainDesktop.Tests
 		{
 			bool Has() { lock (err) return err.Any(l => l.Contains(text)); }
 			for (var end = DateTime.Now.AddSeconds(40); !Has() && DateTime.Now < end && !p.HasExited; ) Thread.Sleep(100);
-			Assert.True(Has(), text + (p.HasExited ? " exit " + p.ExitCode : "") + "\n" + string.Join("\n", err));
+			lock (err) Assert.True(Has(), text + (p.HasExited ? " exit " + p.ExitCode : "") + "\n" + string.Join("\n", err));
 		}
 
 		// Win as modifier: the in-process tests of this display read Shift, Ctrl and Alt.
